@@ -161,8 +161,8 @@ public class CrabEvent : MonoBehaviour
 
 				App.MgrTool.YieldMethod(2,()=>{
 					// If the crab was sent back during the 2 s pause, it stays on its way to the
-					// cave.
-					if(_CrabState == CrabState.Back)
+					// cave, or in it.
+					if(_CrabState != CrabState.StandIdle)
 						return;
 					_CrabState = CrabState.Walk;
 					InitTargetPoint();
@@ -180,6 +180,7 @@ public class CrabEvent : MonoBehaviour
 			if( Mathf.Abs(_Distance) < 0.2f) {
 				_Crab.transform.localPosition = m_Target;
 				m_StartMove = false;
+				m_BackCave = false;
 				TweenPosition.Begin(_Crab,0.2f,new Vector3(0,-0.2f,0));
 
 				if(_Crab.renderer.isVisible)

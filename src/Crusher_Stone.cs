@@ -60,6 +60,7 @@ public class Crusher_Stone : MonoBehaviour
                     {
                         m_GravelsNum = 0;
                         m_StoneNum = 0;
+                        _TruckEvent._CanRest = false;
                         _StoneEvent.Rest();
                         _TruckEvent.Rest();
                         for (int i = 0; i < _DropPos.Length; i++)

@@ -11,6 +11,7 @@ public class MgrUnlock : MonoBehaviour
 
     //按钮锁
     private bool m_PayLock = false;
+    private Store.Product m_Product;
 
     private bool m_Unlock
     {
@@ -36,7 +37,7 @@ public class MgrUnlock : MonoBehaviour
     {
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-
+            m_Product = Store.GetProduct(productID);
         }
     }
 
@@ -59,6 +60,11 @@ public class MgrUnlock : MonoBehaviour
 
             yield return new WaitForSeconds(3);
 
+            if (Store.Purchase(productID))
+                _SuccessfulHandle(productID);
+            else
+                _FailedHandle();
+
             m_PayLock = false;
         }
     }
@@ -72,6 +78,11 @@ public class MgrUnlock : MonoBehaviour
             m_PayLock = true;
 
             yield return new WaitForSeconds(3);
+
+            if (Store.Restore(UnlockView.ProductID))
+                _SuccessfulHandle(UnlockView.ProductID);
+            else
+                _FailedHandle();
 
             m_PayLock = false;
         }
@@ -179,6 +190,9 @@ public class MgrUnlock : MonoBehaviour
 
     public void GetAppPrice()
     {
+        UnlockView view = FindObjectOfType<UnlockView>();
+        if (m_Product != null && view)
+            view._ChinesePrice.text = view._EnglishPrice.text = Price(m_Product.Price, m_Product.CountryCode);
     }
 
     string Price(string mPrice,string  mCountrycode)

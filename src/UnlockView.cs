@@ -185,6 +185,8 @@ public class UnlockView : MonoBehaviour
                             }
                             break;
                     }
+                    if (FindObjectOfType<FingerGestures>())
+                        FindObjectOfType<FingerGestures>().enabled = true;
                     Destroy(gameObject);
                 };
                 break;
@@ -215,6 +217,8 @@ public class UnlockView : MonoBehaviour
                             }
                             break;
                     }
+                    if (FindObjectOfType<FingerGestures>())
+                        FindObjectOfType<FingerGestures>().enabled = true;
                     Destroy(gameObject);
                 };
                 break;

@@ -73,6 +73,7 @@ public abstract class UITweener : MonoBehaviour
     void Update()
     {
         m_Elapsed += Time.deltaTime;
+        if (m_Elapsed + 1e-4f >= duration) m_Elapsed = duration; // the step that reaches the duration ends it, as a wait of that length does
         Sample(Mathf.Clamp01(duration <= 0 ? 1 : m_Elapsed / duration));
         if (m_Elapsed >= duration) enabled = false;
     }
@@ -101,7 +102,14 @@ public class TweenPosition : UITweener
         if (worldSpace) transform.position = p; else transform.localPosition = p;
     }
 
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace = false)
+    /// <summary>Without a space, the tween keeps the one it had (local for a new tween).</summary>
+    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+    {
+        TweenPosition t = go.GetComponent<TweenPosition>();
+        return Begin(go, duration, pos, t != null && t.worldSpace);
+    }
+
+    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {
         TweenPosition t = go.GetComponent<TweenPosition>() ?? go.AddComponent<TweenPosition>();
         t.worldSpace = worldSpace;

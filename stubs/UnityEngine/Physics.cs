@@ -32,6 +32,9 @@ namespace UnityEngine
             {
                 velocity += (Physics2D.gravity * gravityScale + m_Force / mass) * dt;
                 velocity *= 1 / (1 + drag * dt);
+                // A hinge holds the body at its pivot: it may turn there, not fall away.
+                HingeJoint2D hinge = GetComponent<HingeJoint2D>();
+                if (hinge != null && hinge.enabled) velocity = Vector2.zero;
                 angularVelocity += m_Torque / mass * Mathf.Rad2Deg * dt;
                 angularVelocity *= 1 / (1 + angularDrag * dt);
                 transform.position += (Vector3)(velocity * dt);

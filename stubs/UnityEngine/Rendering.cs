@@ -24,7 +24,9 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh, mesh;
+        public Mesh sharedMesh;
+        /// <summary>The filter's mesh: setting it sets the shared mesh.</summary>
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Mesh : Object

@@ -34,7 +34,8 @@ public class iTween : MonoBehaviour
         t.m_Rotate = true;
         t.m_To = args.ContainsKey("amount") ? (Vector3)args["amount"] : new Vector3(Arg(args, "x", 0), Arg(args, "y", 0), Arg(args, "z", 0));
         t.m_Time = Arg(args, "time", 1);
-        t.m_Space = args.ContainsKey("space") ? (Space)args["space"] : Space.Self;
+        object space = args.ContainsKey("space") ? args["space"] : Space.Self;
+        t.m_Space = space is string ? (Space)System.Enum.Parse(typeof(Space), (string)space, true) : (Space)space;
     }
 
     static float Arg(Hashtable args, string key, float fallback)
