@@ -22,7 +22,6 @@ namespace UnityEngine
         public bool isPlaying { get { return m_PlayedAt >= 0 && (loop || Time.time < m_PlayedAt + duration); } }
         public void Play() { m_PlayedAt = Time.time; }
         public void Stop() { m_PlayedAt = -1; }
-        public void Emit(int count) { }
     }
 
     public class AudioClip : Object
@@ -41,7 +40,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1, pitch = 1;
-        public bool loop, playOnAwake;
+        public bool loop;
         float m_StartedAt = -1;
 
         public bool isPlaying { get { return m_StartedAt >= 0 && (loop || clip != null && Time.time < m_StartedAt + clip.length / pitch); } }
@@ -57,6 +56,5 @@ namespace UnityEngine
             Engine.Log.Add("play " + (clip == null ? "" : clip.name));
         }
         public void Stop() { m_StartedAt = -1; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1) { Engine.Log.Add("play " + c.name); }
     }
 }

@@ -133,28 +133,17 @@ namespace UnityEngine
             return c;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (activeInHierarchy) Engine.Send(this, methodName, value);
-        }
-
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.ActiveObjects().FirstOrDefault(g => g.tag == tag);
         }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.ActiveObjects().Where(g => g.tag == tag).ToArray();
-        }
         public static GameObject Find(string name)
         {
             return Engine.ActiveObjects().FirstOrDefault(g => g.name == name);
         }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -167,17 +156,12 @@ namespace UnityEngine
         public Rigidbody2D rigidbody2D { get { return m_GameObject.rigidbody2D; } }
         public Renderer renderer { get { return m_GameObject.renderer; } }
         public Collider2D collider2D { get { return m_GameObject.collider2D; } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T[] GetComponents<T>() where T : Component { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return m_GameObject.GetComponentInChildren<T>(); }
         public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -195,7 +179,6 @@ namespace UnityEngine
                 if (m_Awake && gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -207,11 +190,6 @@ namespace UnityEngine
         {
             return StartCoroutine((IEnumerator)Engine.Call(this, methodName));
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in Engine.s_Coroutines.Where(c => c.m_Owner == this && c.m_Name == methodName)) c.m_Done = true;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Engine.s_Coroutines.Where(c => c.m_Owner == this)) c.m_Done = true;
@@ -224,9 +202,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Engine.s_Invokes.Any(i => i.owner == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

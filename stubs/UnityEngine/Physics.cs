@@ -9,8 +9,6 @@ namespace UnityEngine
         public static Vector2 gravity = new Vector2(0, -9.81f);
     }
 
-    public enum ForceMode2D { Force, Impulse }
-
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
@@ -20,10 +18,7 @@ namespace UnityEngine
         Vector2 m_Force;
         float m_Torque;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Impulse) velocity += force / mass; else m_Force += force;
-        }
+        public void AddForce(Vector2 force) { m_Force += force; }
         public void AddTorque(float torque) { m_Torque += torque; }
 
         internal void Simulate(float dt)
@@ -55,11 +50,6 @@ namespace UnityEngine
         public Vector2 size = Vector2.one, center;
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-    }
-
     public class PolygonCollider2D : Collider2D
     {
         public Vector2[] points = new Vector2[0];
@@ -87,7 +77,5 @@ namespace UnityEngine
     public class HingeJoint2D : Behaviour
     {
         public JointAngleLimits2D limits;
-        public bool useLimits;
-        public Rigidbody2D connectedBody;
     }
 }

@@ -34,8 +34,6 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     public class Shader : Object
@@ -71,7 +69,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) { m_Pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return m_Pixels[y * width + x]; }
         public void Apply() { }
 
         /// <summary>Decodes a PNG or JPG picture; false when the bytes are not one.</summary>
@@ -116,13 +113,6 @@ namespace UnityEngine
             float h = p.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
             Vector3 local = new Vector3((p.x / Screen.width * 2 - 1) * h * aspect, (p.y / Screen.height * 2 - 1) * h, p.z);
             return transform.position + transform.rotation * local;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-            float h = local.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
-            return new Vector3((local.x / (h * aspect) + 1) / 2 * Screen.width, (local.y / h + 1) / 2 * Screen.height, local.z);
         }
     }
 }
