@@ -19,6 +19,7 @@ static class Program
         camera.transform.position = new Vector3(0, 0, -10);
         camera.AddComponent<Camera>();
         Child(root, "FingerGestures").AddComponent<FingerGestures>();
+        // The scene's manager, which MgrUnlock locks or unlocks when the scene starts.
         Child(root, "Scene").AddComponent<Mgr_MS>();
         Child(root, "App").AddComponent<App>();
         Child(root, "Logo").AddComponent<LogoEvent>()._LevelName = "Title";

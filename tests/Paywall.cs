@@ -151,7 +151,7 @@ public class Paywall : Scene
         Assert.True(view._Laters[0].activeSelf);
 
         Engine.Tap(view._Get);
-        Assert.Empty(Engine.Log.Where(e => e.StartsWith("url ")));
+        Assert.DoesNotContain(Engine.Log, e => e.StartsWith("url "));
         PassKidLock();
         string url = type == ExportType.GoogleFree ? App.MgrConfig._StoreUrlGoogle : App.MgrConfig._StoreUrlAmazon;
         Assert.Equal(new[] { "url " + url }, Engine.Log.Where(e => e.StartsWith("url ")));
