@@ -50,7 +50,6 @@ public class UILabel : UIWidget
 
 public class UIPanel : MonoBehaviour
 {
-    public float alpha = 1;
     /// <summary>The clipping rectangle: centre and size.</summary>
     public Vector4 finalClipRegion;
     public void SetRect(float x, float y, float width, float height) { finalClipRegion = new Vector4(x, y, width, height); }

@@ -213,14 +213,14 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a method by name on every script of the object.</summary>
-        public static void Send(GameObject go, string name, object arg = null)
+        static void Send(GameObject go, string name, object arg = null)
         {
             foreach (MonoBehaviour b in go.m_Components.OfType<MonoBehaviour>().ToList())
                 if (!b.m_Destroyed) Call(b, name, arg);
         }
 
         /// <summary>Sends a message to every script of the running scene.</summary>
-        public static void Broadcast(string name, object arg = null)
+        static void Broadcast(string name, object arg = null)
         {
             foreach (GameObject g in ActiveObjects()) Send(g, name, arg);
         }
@@ -229,9 +229,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { m_Owner = owner, m_Name = routine.GetType().Name };
-            int lt = c.m_Name.IndexOf('<'), gt = c.m_Name.IndexOf('>');
-            if (lt >= 0 && gt > lt) c.m_Name = c.m_Name.Substring(lt + 1, gt - lt - 1);
+            Coroutine c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             s_Coroutines.Add(c);
             Advance(c);

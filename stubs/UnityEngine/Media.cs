@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         /// <summary>The states played, the last one current (read by the host).</summary>
         public readonly List<string> Played = new List<string>();
-        public float speed = 1;
         public void Play(string stateName) { Played.Add(stateName); }
     }
 

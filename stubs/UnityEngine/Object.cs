@@ -42,7 +42,6 @@ namespace UnityEngine
             Object o = Engine.Clone(original, null, true, position, rotation);
             return o;
         }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
 
         public static T FindObjectOfType<T>() where T : Object { return Engine.Find<T>().FirstOrDefault(); }
         public static Object FindObjectOfType(Type type) { return Engine.Find<Object>().FirstOrDefault(type.IsInstanceOfType); }
@@ -139,10 +138,6 @@ namespace UnityEngine
         {
             return Engine.ActiveObjects().FirstOrDefault(g => g.tag == tag);
         }
-        public static GameObject Find(string name)
-        {
-            return Engine.ActiveObjects().FirstOrDefault(g => g.name == name);
-        }
     }
 
     public class Component : Object
@@ -186,10 +181,6 @@ namespace UnityEngine
         internal bool m_Started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Engine.Call(this, methodName));
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Engine.s_Coroutines.Where(c => c.m_Owner == this)) c.m_Done = true;
@@ -200,7 +191,6 @@ namespace UnityEngine
         {
             Engine.s_Invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
         }
-        public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
     }
 
@@ -209,7 +199,6 @@ namespace UnityEngine
     public class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal string m_Name;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal bool m_Done;

@@ -12,7 +12,7 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public float gravityScale = 1, mass = 1, drag, angularDrag = 0.05f;
+        public float gravityScale = 1, mass = 1;
         public Vector2 velocity, centerOfMass;
         public float angularVelocity;
         Vector2 m_Force;
@@ -26,12 +26,10 @@ namespace UnityEngine
             if (!isKinematic)
             {
                 velocity += (Physics2D.gravity * gravityScale + m_Force / mass) * dt;
-                velocity *= 1 / (1 + drag * dt);
                 // A hinge holds the body at its pivot: it may turn there, not fall away.
                 HingeJoint2D hinge = GetComponent<HingeJoint2D>();
                 if (hinge != null && hinge.enabled) velocity = Vector2.zero;
                 angularVelocity += m_Torque / mass * Mathf.Rad2Deg * dt;
-                angularVelocity *= 1 / (1 + angularDrag * dt);
                 transform.position += (Vector3)(velocity * dt);
                 transform.rotation = Quaternion.Euler(0, 0, angularVelocity * dt) * transform.rotation;
             }

@@ -10,7 +10,7 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public Material sharedMaterial, material;
+        public Material sharedMaterial;
         public bool isVisible { get { return m_Visible; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
@@ -43,10 +43,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader;
+        public Material(Shader shader) { }
         public Texture mainTexture;
-        public Color color = Color.white;
     }
 
     public enum TextureFormat { ARGB32, RGBA32, RGB24 }

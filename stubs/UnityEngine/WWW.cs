@@ -16,11 +16,9 @@ namespace UnityEngine
         Texture2D m_Texture;
 
         public ThreadPriority threadPriority = ThreadPriority.Normal;
-        public string url { get; private set; }
 
         public WWW(string url)
         {
-            this.url = url;
             Uri uri = new Uri(url);
             m_Task = uri.IsFile ? Task.Run(() => File.ReadAllBytes(uri.LocalPath)) : s_Client.GetByteArrayAsync(uri);
         }
@@ -37,7 +35,7 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return isDone && error == null ? m_Task.Result : new byte[0]; } }
+        byte[] bytes { get { return isDone && error == null ? m_Task.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 
         public Texture2D texture
