@@ -60,8 +60,11 @@ public class MgrUnlock : MonoBehaviour
 
             yield return new WaitForSeconds(3);
 
-            if (Store.Purchase(productID))
+            Store.Answer answer = Store.Purchase(productID);
+            if (answer == Store.Answer.Paid)
                 _SuccessfulHandle(productID);
+            else if (answer == Store.Answer.Cancelled)
+                _CancelHandle();
             else
                 _FailedHandle();
 
@@ -79,8 +82,11 @@ public class MgrUnlock : MonoBehaviour
 
             yield return new WaitForSeconds(3);
 
-            if (Store.Restore(UnlockView.ProductID))
+            Store.Answer answer = Store.Restore(UnlockView.ProductID);
+            if (answer == Store.Answer.Paid)
                 _SuccessfulHandle(UnlockView.ProductID);
+            else if (answer == Store.Answer.Cancelled)
+                _CancelHandle();
             else
                 _FailedHandle();
 

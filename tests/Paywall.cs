@@ -123,7 +123,7 @@ public class Paywall : Scene
         Assert.False(unlocked);
         Assert.False(PlayerPrefs.HasKey("Unlock"));
 
-        Store.AnswerPaid(true);
+        Store.SetAnswer(Store.Answer.Paid);
         Engine.Tap(view._Get);
         PassKidLock();
         Engine.Run(3f);
@@ -196,7 +196,7 @@ public class Paywall : Scene
     }
 
     [Fact]
-    public void J06_Paywall_AppleRestoreWithoutKidLockAnswersUnpaidThenPaid()
+    public void J06_Paywall_AppleRestoreWithoutKidLockAnswersUnpaidCancelledThenPaid()
     {
         App.MgrConfig._ExportType = ExportType.ApplePay;
         Store.AddProduct(App.MgrConfig._ProductID, "0,99", "DE");
@@ -217,7 +217,14 @@ public class Paywall : Scene
         Assert.False(view._Waite.activeSelf);
         Assert.False(unlocked);
 
-        Store.AnswerPaid(true);
+        Store.SetAnswer(Store.Answer.Cancelled);
+        Engine.Tap(view._Restore);
+        Assert.True(view._Waite.activeSelf);
+        Engine.Run(3.1f);
+        Assert.False(view._Waite.activeSelf);
+        Assert.False(unlocked);
+
+        Store.SetAnswer(Store.Answer.Paid);
         Engine.Tap(view._Restore);
         Engine.Run(2.9f);
         Assert.False(unlocked);
@@ -397,7 +404,7 @@ public class Paywall : Scene
         Assert.NotNull(view);
         Assert.False(PlayerControls(car));
 
-        Store.AnswerPaid(true);
+        Store.SetAnswer(Store.Answer.Paid);
         Engine.Tap(view._Get);
         Engine.Run(3.1f);
         Assert.Null(Open<UnlockView>());

@@ -1,6 +1,6 @@
 // Stand-in for the billing service (the code names no store SDK, so its members are what MgrUnlock
 // calls): a product's price and country code, and purchases and restores, every one answered
-// unpaid; only a test's own call (AnswerPaid) makes it answer paid.
+// unpaid (failed); only a test's own call (SetAnswer) makes it answer paid, or cancelled by the buyer.
 using System.Collections.Generic;
 
 public static class Store
@@ -11,7 +11,9 @@ public static class Store
     }
 
     static readonly Dictionary<string, Product> s_Products = new Dictionary<string, Product>();
-    static bool s_Paid;
+    public enum Answer { Failed, Cancelled, Paid }
+
+    static Answer s_Answer;
 
     /// <summary>The host's catalogue: a product and its price in a country.</summary>
     public static void AddProduct(string productID, string price, string countryCode)
@@ -19,10 +21,10 @@ public static class Store
         s_Products[productID] = new Product { ID = productID, Price = price, CountryCode = countryCode };
     }
 
-    /// <summary>For tests only: from now on purchases and restores are answered paid or not.</summary>
-    public static void AnswerPaid(bool paid) { s_Paid = paid; }
+    /// <summary>For tests only: how purchases and restores are answered from now on.</summary>
+    public static void SetAnswer(Answer answer) { s_Answer = answer; }
 
-    public static void Reset() { s_Products.Clear(); s_Paid = false; }
+    public static void Reset() { s_Products.Clear(); s_Answer = Answer.Failed; }
 
     /// <summary>The product, or null when the store does not sell it.</summary>
     public static Product GetProduct(string productID)
@@ -31,9 +33,9 @@ public static class Store
         return productID != null && s_Products.TryGetValue(productID, out product) ? product : null;
     }
 
-    /// <summary>True when the purchase is paid.</summary>
-    public static bool Purchase(string productID) { return s_Paid && GetProduct(productID) != null; }
+    /// <summary>Paid when the purchase is paid; a product that is not sold fails.</summary>
+    public static Answer Purchase(string productID) { return GetProduct(productID) != null ? s_Answer : Answer.Failed; }
 
-    /// <summary>True when the product was bought before.</summary>
-    public static bool Restore(string productID) { return s_Paid && GetProduct(productID) != null; }
+    /// <summary>Paid when the product was bought before.</summary>
+    public static Answer Restore(string productID) { return Purchase(productID); }
 }
