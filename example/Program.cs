@@ -21,9 +21,10 @@ static class Program
         Child(root, "FingerGestures").AddComponent<FingerGestures>();
         // The scene's manager, which MgrUnlock locks or unlocks when the scene starts.
         Child(root, "Scene").AddComponent<Mgr_MS>();
-        Child(root, "App").AddComponent<App>();
         Child(root, "Logo").AddComponent<LogoEvent>()._LevelName = "Title";
         root.SetActive(true);
+        // App is an object of its own, so only it is kept when Title is loaded.
+        new GameObject("App").AddComponent<App>();
 
         Run(7f);
         Print("touch the screen");

@@ -218,9 +218,12 @@ public class BulldozerController : MonoBehaviour
                     _Speed = 4f;
                     PackUpArm();
                 }
-                // Exits are counted even when the matching enter came from behind the bucket and
-                // was not counted, so the count can go below zero.
-                m_EnterNum--;
+                // Exits whose enter came from behind the bucket were not counted, so the count
+                // stops at zero.
+                if (m_EnterNum > 0)
+                {
+                    m_EnterNum--;
+                }
             }
         };
         Collider2DEvent.Get(gameObject).Event_ColliderEnter2D += (go,other) =>

@@ -214,14 +214,10 @@ public class CollectPropEvent : MonoBehaviour
 
 	void CollectPropAni(GameObject go)
 	{
-		// When a gem is already held, the one held before it is destroyed, so two stay: the old
-		// one is drawn just below the new one and both sink.
+		// When a gem is already held, the old one is drawn just below the new one and both sink;
+		// the old one is destroyed after 0.8 s.
 		if(m_CurrentProp)
 		{
-			if(m_LastProp)
-			{
-				Destroy(m_LastProp);
-			}
 			m_LastProp = m_CurrentProp;
 			m_CurrentProp = go;
 			SpriteRenderer tempSprite = m_LastProp.GetComponent<SpriteRenderer>();
@@ -242,6 +238,10 @@ public class CollectPropEvent : MonoBehaviour
 		_KuytState = KuytState.Happy;
 
 		App.MgrTool.YieldMethod(0.8f,()=>{
+			if(m_LastProp)
+			{
+				Destroy(m_LastProp);
+			}
 			// The field is set directly, so the Idle animation is not replayed after the happy
 			// one.
 			m_KuytState = KuytState.Idle;

@@ -512,7 +512,7 @@ public class Water : MonoBehaviour
 		for (int j = 0; j < 8; j++) {//波能传播，每帧执行8次
 			for (int i = m_NodeFrom; i < m_NodeTo; i++) {
 				if (i > 0) {//与左边差值
-					leftDeltas [i] = _Spread * (_NodeYs [i] - _NodeYs [i - 1]);
+					leftDeltas [i] = _Spread * ((_NodeYs [i] - _Tops [i]) - (_NodeYs [i - 1] - _Tops [i - 1]));
 					if (i == m_NodeFrom) {
 						// Neighbours just outside the active window are held still, so waves do
 						// not leak past it.
@@ -523,7 +523,7 @@ public class Water : MonoBehaviour
 					}
 				}
 				if (i < m_NodeCount - 1) {//与右边差值
-					rightDeltas [i] = _Spread * (_NodeYs [i] - _NodeYs [i + 1]);
+					rightDeltas [i] = _Spread * ((_NodeYs [i] - _Tops [i]) - (_NodeYs [i + 1] - _Tops [i + 1]));
 					if (i == m_NodeTo - 1) {
 						_Velocities [i + 1] = 0;
 					} else {

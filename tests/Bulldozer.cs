@@ -129,7 +129,7 @@ public class Bulldozer : Scene
     }
 
     [Fact]
-    public void J10_Bulldozer_BucketLowersAtTriggersAheadLiftsAfterTheLastAndPushesStonesAndFruit()
+    public void J10_Bulldozer_BucketLowersAtTriggersAheadLiftsAfterTheLastPushesStonesAndFruitAndIgnoresExitsFromBehind()
     {
         BulldozerController b = Dozer();
         GameObject behind = Body("Behind", "StoneTrigger", new Vector3(-3, 0, 0), true, true);
@@ -165,6 +165,12 @@ public class Bulldozer : Scene
         }
         Engine.Step();
         Assert.Equal(new[] { 0.6f, 0.6f, 0f }, bodies.Select(o => (float)System.Math.Round(o.rigidbody2D.velocity.x, 3)));
+
+        // Backing out of a trigger that was entered from behind, then driving into one ahead.
+        Engine.Touch(m_Bucket, behind, Contact.Exit);
+        Engine.Touch(m_Bucket, first, Contact.Enter);
+        Engine.Run(0.6f);
+        Assert.Equal(1f, b._Speed);
     }
 
     [Fact]

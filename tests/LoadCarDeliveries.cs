@@ -337,7 +337,7 @@ public class LoadCarDeliveries : Scene
     }
 
     [Fact]
-    public void J26_Deliveries_TheBoatKeepsTwoSailsOffAfterThreeAndComesBack()
+    public void J26_Deliveries_TheBoatKeepsOneGemSailsOffAfterThreeAndComesBack()
     {
         BuildCar();
         GameObject sea = Obj("Sea", new Vector3(16, 0));
@@ -351,15 +351,14 @@ public class LoadCarDeliveries : Scene
         Engine.Step();
         Engine.SetVisible(boat, true);
         GameObject a = Deliver(boat, trigger), b = Deliver(boat, trigger);
-        Engine.Run(0.9f);
-        Assert.True(a && b);
+        Engine.Run(1);
+        Assert.True(a == null && b);
         Assert.Same(boat.transform, b.transform.parent);
         Assert.False(Logged("play ship_horn"));
 
         GameObject c = Deliver(boat, trigger);
-        Engine.Run(0.9f);
-        Assert.True(a == null);
-        Assert.True(b && c);
+        Engine.Run(1);
+        Assert.True(b == null && c);
         Assert.True(Logged("play ship_horn"));
         Assert.Equal("KuytDragon_Driving", k._KuytDragonAni.Played.Last());
         float x = boat.transform.localPosition.x;
@@ -369,7 +368,7 @@ public class LoadCarDeliveries : Scene
         Engine.SetVisible(boat, false);
         Engine.Step();
         Assert.Equal(-1, boat.transform.localScale.x);
-        Assert.True(b == null && c == null);
+        Assert.True(c == null);
         Engine.Run(1.5f);
         Assert.Equal(0, boat.transform.localPosition.x);
         Assert.Equal("Idle", k._KuytDragonAni.Played.Last());

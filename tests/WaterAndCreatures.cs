@@ -107,6 +107,9 @@ public class WaterAndCreatures : Scene
         Vector2[] points = water.GetComponent<PolygonCollider2D>().points;
         Assert.Equal(21, points.Length);
         Assert.Equal(2f, points[10].y, 2);
+        // The TopEllipse surface keeps its arch while the waves run.
+        Engine.Run(1);
+        Assert.Equal(new[] { -2f, 2f, -2f }, new[] { 0, 10, 20 }.Select(i => (float)Math.Round(water._NodeYs[i], 1)));
     }
 
     [Fact]
