@@ -25,6 +25,12 @@ public class AdButton : MonoBehaviour
                 AdView.Message = LitJson.JsonMapper.ToObject<AdMessage>(www.text);
             }
         }
+        // Without an ad list, as offline, there is no button.
+        if (AdView.Message == null)
+        {
+            Destroy(gameObject);
+            yield break;
+        }
         if (AdView.Message.Type == 0)
         {
             switch (App.MgrConfig._ExportType)
@@ -80,7 +86,7 @@ public class AdButton : MonoBehaviour
                 appIDs.RemoveAt(Random.Range(0, appIDs.Count));
             }
 
-            for (int i = 0; i < AdView.Message.MaxNum; i++)
+            for (int i = 0; i < AdView.Message.MaxNum && appIDs.Count > 0; i++)
             {
                 int id = Random.Range(0, appIDs.Count);
                 int temp = appIDs[id];
@@ -89,9 +95,9 @@ public class AdButton : MonoBehaviour
             }
             AdView.RandomList = appIDs;
 
-            if (App.MgrConfig._AppID == AdView.RandomList[0])
-                appID = AdView.RandomList[1];
-            else
+            if (AdView.RandomList.Count > 0 && App.MgrConfig._AppID == AdView.RandomList[0])
+                appID = AdView.RandomList.Count > 1 ? AdView.RandomList[1] : 0;
+            else if (AdView.RandomList.Count > 0)
                 appID = AdView.RandomList[0];
         }
 

@@ -68,8 +68,7 @@ public class ArriveFinishPos : MonoBehaviour
                 GameObject successfulEffect = Instantiate( _Successful ) as GameObject;
                 Vector3 pos = new Vector3( m_Camera.transform.position.x, m_Camera.transform.position.y, 0 );
                 successfulEffect.transform.position = pos;
-                // An all-zero quaternion is used here as the rotation value.
-                successfulEffect.transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+                successfulEffect.transform.localRotation = Quaternion.identity;
                 
                 // 播放胜利音效.
                 App.MgrAudio.Play( "end_cheers", false, 1f, 1f );
@@ -123,7 +122,7 @@ public class ArriveFinishPos : MonoBehaviour
 				                           m_Camera.transform.position.y - 1f, 
 				                           m_Camera.transform.position.z + 10 );
                 successfulEffect.transform.position = pos;
-                successfulEffect.transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+                successfulEffect.transform.localRotation = Quaternion.identity;
                 
                 // 播放胜利音效.
                 App.MgrAudio.Play( "end_cheers", false, 1f, 1f );
@@ -158,7 +157,7 @@ public class ArriveFinishPos : MonoBehaviour
 				GameObject successfulEffect = Instantiate( _Successful ) as GameObject;
                 Vector3 pos = new Vector3( m_Camera.transform.position.x, m_Camera.transform.position.y, 0 );
                 successfulEffect.transform.position = pos;
-                successfulEffect.transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+                successfulEffect.transform.localRotation = Quaternion.identity;
                 
                 // 播放胜利音效.
                 App.MgrAudio.Play( "end_cheers", false, 1f, 1f );
@@ -195,7 +194,7 @@ public class ArriveFinishPos : MonoBehaviour
 			                               m_Camera.transform.position.y, 
 			                               m_Camera.transform.position.z + 10 );
                 successfulEffect.transform.position = pos;
-                successfulEffect.transform.localRotation = new Quaternion( 0, 0, 0, 0 );
+                successfulEffect.transform.localRotation = Quaternion.identity;
                 
                 App.MgrAudio.Play( "end_cheers", false, 1f, 1f );
 			}

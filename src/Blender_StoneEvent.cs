@@ -37,11 +37,13 @@ public class Blender_StoneEvent : MonoBehaviour
 
     private int m_StoneNum;
     private float m_dTime;
+    private Vector3 m_RodPos;
 
 	// Use this for initialization
     void Start()
     {
         m_Bulldozer = GameObject.FindGameObjectWithTag("Bulldozer");
+        m_RodPos = _Rod.transform.localPosition;
 
         // Each stone entering starts its own coroutine, so several can run at once and each one
         // counts a stone.
@@ -90,8 +92,7 @@ public class Blender_StoneEvent : MonoBehaviour
             _BlenderAni.Play("Blender_Loop");
             App.MgrAudio.Play("rocks_blender_2");
 
-            Vector3 v3 = new Vector3(_Rod.transform.localPosition.x, _Rod.transform.localPosition.y - 0.8f,
-                _Rod.transform.position.z);
+            Vector3 v3 = new Vector3(m_RodPos.x, m_RodPos.y - 0.8f, m_RodPos.z);
             TweenPosition.Begin(_Rod, 1.0f, v3);
 
             m_BlenderState = BlenderState.Blender;
@@ -145,9 +146,8 @@ public class Blender_StoneEvent : MonoBehaviour
         _BlenderAni.Play("Stop");
         App.MgrAudio.Stop("rocks_blender_2");
 
-        // Raises the rod by the same 0.8 it was lowered.
-        Vector3 v3 = new Vector3(_Rod.transform.localPosition.x, _Rod.transform.localPosition.y + 0.8f,
-            _Rod.transform.position.z);
+        // Raises the rod back to where it rested, 0.8 above where it was lowered.
+        Vector3 v3 = m_RodPos;
         TweenPosition.Begin(_Rod, 0.5f, v3);
         yield return new WaitForSeconds(2.0f);
 

@@ -145,9 +145,9 @@ public class BoreholeControl : MonoBehaviour
 		Init () ;
 
 		App.MgrAudio.Play ("engine_start");
-		// Play is called a second time here to read the clip time; the loop starts after that
+		// Play is called a second time here to read the clip length; the loop starts after that
 		// delay unless it is already running.
-		float startSoundTime = App.MgrAudio.Play ("engine_start").time;
+		float startSoundTime = App.MgrAudio.Play ("engine_start").clip.length;
 		App.MgrTool.YieldMethod(startSoundTime, delegate {
 			if( !App.MgrAudio.IsPlaying("engine_loop_high") ){
 				App.MgrAudio.Play ("engine_loop_high" , true).volume = m_Volume;
@@ -596,7 +596,7 @@ public class BoreholeControl : MonoBehaviour
 			App.MgrAudio.Stop("digger_over") ;
 		}
 		App.MgrAudio.Play ("digger_begin");
-		float startSoundTime = App.MgrAudio.Play ("digger_begin").time;
+		float startSoundTime = App.MgrAudio.Play ("digger_begin").clip.length;
 		App.MgrTool.YieldMethod(startSoundTime, delegate {
 			if( !App.MgrAudio.IsPlaying("digger_over") ){
 				App.MgrAudio.Play ("digger_loop", true );

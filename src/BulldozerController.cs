@@ -135,7 +135,7 @@ public class BulldozerController : MonoBehaviour
         App.MgrAudio.Play("engine_start",false, 1f, 1f);
         // The second Play call is used only to read the clip length; the loop sound starts after
         // that many seconds unless it is already playing.
-        float time = App.MgrAudio.Play("engine_start",false, 1f, 1f).time;
+        float time = App.MgrAudio.Play("engine_start",false, 1f, 1f).clip.length;
         App.MgrTool.YieldMethod(time, () => {
             if(!App.MgrAudio.IsPlaying("engine_loop_high"))
             {

@@ -65,8 +65,7 @@ public class ChangeColliderLayer : MonoBehaviour {
 
     public void Rest()
     {
-        // Sets all four components to zero instead of using Quaternion.identity.
-        _Crane.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        _Crane.transform.localRotation = Quaternion.identity;
         _Skip.rigidbody2D.isKinematic = true;
         _Skip.transform.localPosition = m_SkipPos;
         _Skip.transform.localRotation = m_SkipRot;

@@ -31,6 +31,7 @@ public class Crusher_Stone : MonoBehaviour
     private int             m_GravelTatolNum;
     private int             m_DropIndex;
     private int             m_Num;
+    private bool            m_Dripping;
 
     void Start()
     {
@@ -60,6 +61,7 @@ public class Crusher_Stone : MonoBehaviour
                     {
                         m_GravelsNum = 0;
                         m_StoneNum = 0;
+                        m_Num = 0;
                         _TruckEvent._CanRest = false;
                         _StoneEvent.Rest();
                         _TruckEvent.Rest();
@@ -78,6 +80,7 @@ public class Crusher_Stone : MonoBehaviour
                     {
                         m_GravelsNum = 0;
                         m_StoneNum = 0;
+                        m_Num = 0;
                         _StoneEvent.Rest();
                         _HarvestersEvent.Rest();
                         for (int i = 0; i < _DropPos.Length; i++)
@@ -104,42 +107,46 @@ public class Crusher_Stone : MonoBehaviour
             BulldozerController BC = (BulldozerController)FindObjectOfType(typeof(BulldozerController));
             BC._Speed = 4;
         }
-        // This drip callback is registered again for every stone, so several run at once; all
-        // share the same counters.
-        App.MgrTool.RandomMethod(gameObject, () =>{
-            if (_CrusherMode == CrusherMode.One)
-            {
-                // Each stone yields 5 gravels in mode One and 10 in mode Three; for example 3
-                // stones in mode One allow 15 gravels in total.
-                m_GravelTatolNum = m_StoneNum * 5;
-            }else if(_CrusherMode == CrusherMode.Three)
-            {
-                m_GravelTatolNum = m_StoneNum * 10;
-            }
-            if (m_GravelsNum < m_GravelTatolNum)
-            {
-                if (m_Drop)
+        // The drip callback is registered once, with the first stone, and lives with the crusher;
+        // every stone shares its counters.
+        if (!m_Dripping)
+        {
+            m_Dripping = true;
+            App.MgrTool.RandomMethod(gameObject, () =>{
+                if (_CrusherMode == CrusherMode.One)
                 {
-                    // Range(-3, 5) gives integers -3 to 4, so gravels spawn between -0.3 and 0.4
-                    // on local x.
-                    int xValue = UnityEngine.Random.Range(-3, 5);
-                    float randomX = xValue * 0.1f;
-
-                    Vector3 Pos = new Vector3(randomX, 0, 0);
-                    int randomNum = UnityEngine.Random.Range(0, _Gravels.Length);
-                    GameObject gravel = Instantiate(_Gravels[randomNum]) as GameObject;
-                    // Wraps the index before use so gravels are spread round-robin over the drop
-                    // points.
-                    m_DropIndex %= _DropPos.Length;
-                    gravel.transform.parent = _DropPos[m_DropIndex];
-                    gravel.transform.localPosition = Pos;
-                    m_DropIndex++;
-                    m_GravelsNum++;
+                    // Each stone yields 5 gravels in mode One and 10 in mode Three; for example 3
+                    // stones in mode One allow 15 gravels in total.
+                    m_GravelTatolNum = m_StoneNum * 5;
+                }else if(_CrusherMode == CrusherMode.Three)
+                {
+                    m_GravelTatolNum = m_StoneNum * 10;
                 }
-            }else{
-                m_Drop = false;
-            }
-        }, 0.2f, 0.3f);
+                if (m_GravelsNum < m_GravelTatolNum)
+                {
+                    if (m_Drop)
+                    {
+                        // Range(-3, 5) gives integers -3 to 4, so gravels spawn between -0.3 and 0.4
+                        // on local x.
+                        int xValue = UnityEngine.Random.Range(-3, 5);
+                        float randomX = xValue * 0.1f;
+
+                        Vector3 Pos = new Vector3(randomX, 0, 0);
+                        int randomNum = UnityEngine.Random.Range(0, _Gravels.Length);
+                        GameObject gravel = Instantiate(_Gravels[randomNum]) as GameObject;
+                        // Wraps the index before use so gravels are spread round-robin over the drop
+                        // points.
+                        m_DropIndex %= _DropPos.Length;
+                        gravel.transform.parent = _DropPos[m_DropIndex];
+                        gravel.transform.localPosition = Pos;
+                        m_DropIndex++;
+                        m_GravelsNum++;
+                    }
+                }else{
+                    m_Drop = false;
+                }
+            }, 0.2f, 0.3f);
+        }
         yield return new WaitForSeconds(2);
         // m_Num holds the stone count from before the following two-second wait.
         m_Num = m_StoneNum;

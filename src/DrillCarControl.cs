@@ -208,7 +208,7 @@ public class DrillCarControl : MonoBehaviour
 
 		App.MgrAudio.Play ("engine_start", false, 1f, 1f);
 		AudioSource m_Source = App.MgrAudio.Play ("engine_start", false, 1f, 1f);
-		App.MgrTool.YieldMethod (m_Source.time, () => 
+		App.MgrTool.YieldMethod (m_Source.clip.length, () => 
 		{
 			if (!App.MgrAudio.IsPlaying ("engine_loop_high"))
 			{
@@ -377,7 +377,7 @@ public class DrillCarControl : MonoBehaviour
 
 			App.MgrAudio.Play ("digger_begin", false, 1f, 1f);
 			AudioSource m_Source = App.MgrAudio.Play ("digger_begin", false, 1f, 1f);
-			App.MgrTool.YieldMethod (m_Source.time, () => 
+			App.MgrTool.YieldMethod (m_Source.clip.length, () => 
 			{
 				if (!App.MgrAudio.IsPlaying ("digger_over"))
 				{

@@ -48,6 +48,7 @@ public class Fruit_Agitator : MonoBehaviour
 	private GameObject[]	m_Fruits;
 	private GameObject		m_Bulldozer;
 	private int				m_FruitIndex;
+	private int				m_TakeNum;
 	private float			m_dTime;
 	
 	private void Start()
@@ -59,12 +60,12 @@ public class Fruit_Agitator : MonoBehaviour
 		{	
 			if(other.tag == "Fruit")
 			{
-				// Extra fruit past _FruitNum is ignored, so m_Fruits is never indexed out of
-				// range.
-				if(m_FruitIndex >= _FruitNum)
+				// Fruit is counted as taken when it enters, so extra fruit past _FruitNum, or a
+				// fruit already taken, is ignored and m_Fruits is never indexed out of range.
+				if(m_TakeNum >= _FruitNum || System.Array.IndexOf(m_Fruits, other.gameObject, 0, m_TakeNum) >= 0)
 					return;			
 				
-				m_Fruits[m_FruitIndex] = other.gameObject;				
+				m_Fruits[m_TakeNum] = other.gameObject;				
 				
 				// Random delay of 0.2, 0.4 or 0.6 s (Range excludes 4) staggers the suction of
 				// fruit that arrive together.
@@ -72,7 +73,7 @@ public class Fruit_Agitator : MonoBehaviour
 				
 				float time = i * 0.2f;
 				
-				StartCoroutine(IE_Suction(time, m_Fruits[m_FruitIndex]));		
+				StartCoroutine(IE_Suction(time, m_Fruits[m_TakeNum++]));		
 				
 				_DustAni.Play("Dust_Start");
 				
@@ -93,6 +94,7 @@ public class Fruit_Agitator : MonoBehaviour
 					if(x > 0)
 					{
 						m_FruitIndex 			= 0;
+						m_TakeNum 				= 0;
 						_TruckEvent._CanRest = false;
 						
 						_TruckEvent.Rest();
@@ -114,6 +116,7 @@ public class Fruit_Agitator : MonoBehaviour
 					if(x > 0)
 					{
 						m_FruitIndex = 0;
+						m_TakeNum = 0;
 						_HarvesterEvent._CanRest = false;
 						
 						_HarvesterEvent.Rest();
@@ -156,8 +159,7 @@ public class Fruit_Agitator : MonoBehaviour
 		// Because of the 2.1 s wait this is about 2.1 unless a later fruit reset m_dTime; e.g. a
 		// fruit 1 s later leaves 1.1 and skips IE_End.
 		m_Due = Time.time - m_dTime;
-		// Counted only after the fruit vanishes, so m_FruitIndex in the trigger still points at
-		// the pending slot until then.
+		// Counted as mixed only after the fruit vanishes.
 		m_FruitIndex ++;
 		
 		if(m_FruitIndex >= _FruitNum)

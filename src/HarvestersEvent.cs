@@ -43,9 +43,9 @@ public class HarvestersEvent : MonoBehaviour
 			_Harvesters[i].rigidbody2D.isKinematic = false;
 		}
 		
-		if(_UsePhysics)
+		if(_UsePhysics && _Trigger != null)
 			_Trigger.GetComponent<Collider2D>().enabled = true;
-		else
+		else if(_Trigger != null)
 			_Trigger.GetComponent<Collider2D>().enabled = false;
 		
 		if(_UsePhysics && _Trigger != null)

@@ -223,9 +223,9 @@ public class LoadCar : MonoBehaviour
     private void Init()
     {
         App.MgrAudio.Play("engine_start", false);
-        // Play is called twice, so "engine_start" is requested twice; the time read from the
-        // second call sets the delay before the loop begins.
-        float startTime = App.MgrAudio.Play("engine_start", false).time;
+        // Play is called twice, so "engine_start" is requested twice; the clip length read from
+        // the second call sets the delay before the loop begins.
+        float startTime = App.MgrAudio.Play("engine_start", false).clip.length;
         App.MgrTool.YieldMethod(startTime, () =>
         {
             // The loop is only started once, even if the delayed call finds it already running.

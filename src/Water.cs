@@ -406,6 +406,9 @@ public class Water : MonoBehaviour
 		#region 设置效果
 		// Fewer than 10 nodes per idle wave skips pre-simulation, the same guard IdleWave uses.
 		if (_IdleWaveNum * 10 > m_NodeCount) {
+			if (_Type == Type.Animation) {
+				DestroyColiders ();
+			}
 			return;
 		}
 		// 60 steps in advance, so the water does not start perfectly flat.
@@ -483,10 +486,10 @@ public class Water : MonoBehaviour
 
 	void BufferEdge ()
 	{
-		for (int i = 0, ratio = 6; i < ratio; i++) {//不平滑度
-			_NodeYs [i] = (_NodeYs [i] - _Tops [i]) * (i / ratio) + _Tops [i];
+		for (int i = 0, ratio = 6; i < ratio && i < m_NodeCount; i++) {//不平滑度
+			_NodeYs [i] = (_NodeYs [i] - _Tops [i]) * ((float)i / ratio) + _Tops [i];
 			int anotherIndex = m_NodeCount - i - 1;
-			_NodeYs [anotherIndex] = (_NodeYs [anotherIndex] - _Tops [i]) * (i / ratio) + _Tops [i];
+			_NodeYs [anotherIndex] = (_NodeYs [anotherIndex] - _Tops [i]) * ((float)i / ratio) + _Tops [i];
 		}
 	}
 

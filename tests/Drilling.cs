@@ -387,7 +387,7 @@ public class Drilling : Scene
 		Engine.Step();
 		GameObject rock = Zone<StoneOp>(), zone = Zone<WeightlessnessState>();
 		Engine.Press(Ground, Right);
-		Engine.Run(0.6f);
+		Engine.Run(1.1f);
 		Assert.True(App.MgrAudio.IsPlaying("digger_loop"));
 		float x = X;
 		Stay(rock, 0.5f, Top);
