@@ -226,7 +226,7 @@ public class CollectPropEvent : MonoBehaviour
 			m_LastProp.rigidbody2D.isKinematic = true;
 
 			TweenPosition.Begin(m_CurrentProp , 0.5f , new Vector3(m_CurrentProp.transform.position.x,m_CurrentProp.transform.position.y - 1.5f, 0) ,true);
-			TweenPosition.Begin(m_LastProp, 0.5f , new Vector3(m_LastProp.transform.position.x,m_LastProp.transform.position.y - 1.5f,0) ,true);
+			TweenPosition.Begin(m_LastProp, 0.5f , new Vector3(m_LastProp.transform.position.x,m_LastProp.transform.position.y - 1.5f,0));
 		}
 		else
 		{

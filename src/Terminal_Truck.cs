@@ -233,7 +233,7 @@ public class Terminal_Truck : MonoBehaviour
                                                                    0f ), true  );
 		    TweenPosition.Begin( m_LastProp, 0.5f, new Vector3( m_LastProp.transform.position.x, 
                                                                 m_LastProp.transform.position.y - 1.5f, 
-                                                                0f ), true );
+                                                                0f ) );
 		}
         else
         {

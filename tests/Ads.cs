@@ -161,7 +161,7 @@ public class Ads : Scene
     }
 
     [Fact]
-    public void J29_Offline_TheButtonGoes()
+    public void J29_OfflineOrWithoutTheAdList_TheButtonGoes()
     {
         AdView.AdUrlRoot = Url(Data);
         Application.internetReachability = NetworkReachability.NotReachable;
@@ -171,6 +171,11 @@ public class Ads : Scene
         Engine.Step();
         Assert.True(button == null);
         Assert.Null(Object.FindObjectOfType<AdButton>());
+
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        AdView.AdUrlRoot = Url(Path.Combine(Data, "missing"));
+        button = AdButton(out picture, out tween);
+        Assert.True(Engine.StepUntil(() => button == null));
     }
 
     [Fact]

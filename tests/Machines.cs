@@ -115,7 +115,8 @@ public class Machines : Scene
         Near(V(20), truck.transform.position);
         // Reset once: leaving view again before the truck leaves again does nothing.
         Enter(se._Stones[0], c._StoneTrigger);
-        Engine.Run(2.7f);
+        Engine.Run(3.2f);
+        Assert.True(Gravels(c) < 5); // one drip, not one a stone crushed so far
         LeaveView(0);
         Engine.Run(4);
         Assert.Equal(5, Gravels(c));
@@ -126,6 +127,7 @@ public class Machines : Scene
     {
         StoneEvent se = Stones(1);
         HarvestersEvent h = Harvesters(99);
+        h._Trigger = null; // the crusher starts them
         Crusher_Stone c = Crusher(Mode.Three, se, null, h);
         Engine.Run(1);
         Vector3 parked = h._Harvesters[0].transform.position;
@@ -333,7 +335,7 @@ public class Machines : Scene
         LeaveView(30);
         Assert.Equal(9, se._Stones[0].layer);
         LeaveView(0);
-        Assert.True(crane.transform.eulerAngles.z == 0 && skip.rigidbody2D.isKinematic);
+        Assert.True(crane.transform.localRotation.w == 1 && skip.rigidbody2D.isKinematic);
         Near(V(10, 1), skip.transform.position);
         Assert.Equal(0, se._Stones[0].layer);
     }

@@ -76,6 +76,11 @@ public class WaterAndCreatures : Scene
         Engine.Run(6);
         Assert.InRange(ball.transform.position.y, -0.1f, 0.1f);
         Assert.InRange(ball.rigidbody2D.velocity.magnitude, 0, 0.1f);
+
+        // Near an end the surface is eased toward rest, not pinned: node 3 keeps half its dip.
+        water.Splash(-3.5f, new Vector2(0, -20));
+        Engine.Step();
+        Assert.True(water._NodeYs[3] < 1.9f);
     }
 
     [Fact]
@@ -110,6 +115,10 @@ public class WaterAndCreatures : Scene
         // The TopEllipse surface keeps its arch while the waves run.
         Engine.Run(1);
         Assert.Equal(new[] { -2f, 2f, -2f }, new[] { 0, 10, 20 }.Select(i => (float)Math.Round(water._NodeYs[i], 1)));
+        // A water of fewer nodes than the eased ends runs too.
+        Water small = MakeWater(Water.Shape.Rectangle, 3);
+        Engine.Step();
+        Assert.Equal(2f, small._NodeYs[1]);
     }
 
     [Fact]
