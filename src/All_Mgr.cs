@@ -19,7 +19,7 @@ public class MS_Exp : MgrScene
     
 	private BulldozerController m_BulldozerControl = null;	// 压路机.
 	private BoreholeControl m_BoreholeControl = null;
-	private LoadCar m_LoalCar = null;
+	private LoadCar m_LoadCar = null;
 	
 	private void Start()
 	{
@@ -70,16 +70,16 @@ public class MS_Exp : MgrScene
 			}
 			break;
 		case ExpType.Exp_04:
-			m_LoalCar = _Car.GetComponent<LoadCar>();
+			m_LoadCar = _Car.GetComponent<LoadCar>();
 			if( isUnlock )
             {
-				m_LoalCar._Control = LoadCar.Control.PlayerControl;
-				m_LoalCar._CanControl = true;
+				m_LoadCar._Control = LoadCar.Control.PlayerControl;
+				m_LoadCar._CanControl = true;
 			}
 			else
             {
-				m_LoalCar._Control = LoadCar.Control.SystemControl;
-				m_LoalCar._CanControl = false;
+				m_LoadCar._Control = LoadCar.Control.SystemControl;
+				m_LoadCar._CanControl = false;
 			}
 			break;
 		}

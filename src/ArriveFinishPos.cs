@@ -31,9 +31,9 @@ public class ArriveFinishPos : MonoBehaviour
     {
         m_Camera = Camera.main.gameObject;
 		
-        Collider2DEvent.Get( _StopTrigger ).Event_TriggerEnter2D += delegate( GameObject arg1, Collider2D arg2 )
+        Collider2DEvent.Get( _StopTrigger ).Event_TriggerEnter2D += delegate( GameObject go, Collider2D other )
         {
-			SelectScene( arg2.gameObject );
+			SelectScene( other.gameObject );
 		};
     }
 	

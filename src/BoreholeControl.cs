@@ -121,11 +121,11 @@ public class BoreholeControl : MonoBehaviour
 	Animator m_DrillAni   ;
 	Vector3 m_DrillPos  = Vector3.zero ;
 	Vector3 m_Down  = Vector3.zero;
-	Vector3 m_SlashedPos = Vector3.zero;
+	Vector3 m_SplashedPos = Vector3.zero;
 	float m_H  ;
 	float m_W  ;
 	float m_High  ;
-	float m_dempH ;
+	float m_TopTriggerDepth ;
 	float m_DivingDepth  ;
 	float m_Ratio = 0.25f;
 	float m_Volume = 0.5f;
@@ -159,31 +159,31 @@ public class BoreholeControl : MonoBehaviour
 			{
 				// Gives 0 to 4, one per idle animation below; it fires every 3 to 8 seconds but
 				// only while idle under player control.
-				int mPlayerState = Random.Range(0,5) ; 
-				if (mPlayerState == 0 )
+				int mIdleAnimation = Random.Range(0,5) ; 
+				if (mIdleAnimation == 0 )
 				{
 					_PlayerAni.Play("Player_Sneezing") ;
 					App.MgrAudio.RandomPlay(new string[]{"aqie_3" , "aqie_5" , "aqie_6" , 
 						                               "aqie_7" , "aqie_8" }) ;
 				}
-				else if (mPlayerState == 1 )
+				else if (mIdleAnimation == 1 )
 				{
 					_PlayerAni.Play("Player_Yawning") ;
 					App.MgrAudio.RandomPlay(new string[]{"haqian_1" , "haqian_2" , 
 						                               "haqian_3"}) ;
 				}
-				else if (mPlayerState == 2 )
+				else if (mIdleAnimation == 2 )
 				{
 					_PlayerAni.Play("Player_BlinkEye") ;
 					App.MgrAudio.RandomPlay(new string[]{"en_2" , "en_3"}) ;
 				}
-				else if ( mPlayerState == 3)
+				else if ( mIdleAnimation == 3)
 				{
 					_PlayerAni.Play("Player_Happy02") ;
 					App.MgrAudio.RandomPlay(new string[]{"m_aha_1" , "m_aha_2" , 
 						                               "m_aha_3" , "m_aha_4"}) ;
 				}
-				else if ( mPlayerState == 4)
+				else if ( mIdleAnimation == 4)
 				{
 					_PlayerAni.Play("Player_aou") ;
 					App.MgrAudio.RandomPlay(new string[]{"a01" , "a02" , "a03"}) ;
@@ -215,9 +215,9 @@ public class BoreholeControl : MonoBehaviour
 			// the drill) and the depth reached, which Drill later compares against.
 			if (other.tag == "TopTrigger" && _BoreholeState == BoreholeState.Drill )
 			{
-				m_SlashedPos = new Vector3(_Drill.transform.position.x , _Drill.transform.position.y - 0.95f , 0);
+				m_SplashedPos = new Vector3(_Drill.transform.position.x , _Drill.transform.position.y - 0.95f , 0);
 				m_OpenPar = true ;
-				m_dempH = m_High ;
+				m_TopTriggerDepth = m_High ;
 			}
 
 		} ;
@@ -570,9 +570,9 @@ public class BoreholeControl : MonoBehaviour
 		}
 		
 		m_CurrentProp = current ;
-		Vector3 mFrom = new Vector3(m_CurrentProp.transform.localPosition.x,
-		                            m_CurrentProp.transform.localPosition.y - 1 , 0) ;
-		TweenPosition.Begin (m_CurrentProp , 0.5f , mFrom) ;
+		Vector3 mCurrentTo = new Vector3(m_CurrentProp.transform.localPosition.x,
+		                                 m_CurrentProp.transform.localPosition.y - 1 , 0) ;
+		TweenPosition.Begin (m_CurrentProp , 0.5f , mCurrentTo) ;
 		
 		if ( m_LastProp )
 		{
@@ -614,7 +614,7 @@ public class BoreholeControl : MonoBehaviour
 			m_DrillAni.Play("Drill_Start") ;
 			// Drilling again below the last recorded depth at the top trigger resumes tunnel
 			// laying at once, without waiting for the splash trigger.
-			if (m_High > m_dempH && m_dempH != 0)
+			if (m_High > m_TopTriggerDepth && m_TopTriggerDepth != 0)
 			{
 				_RoadBit.SetActive (true);
 				m_OpenPar = true;
@@ -667,15 +667,15 @@ public class BoreholeControl : MonoBehaviour
 						}
 					} ;
 
-					GameObject mSlashed = Instantiate(_Splashed) as GameObject ;
-					mSlashed.transform.position = m_SlashedPos ;
-					mSlashed.transform.parent = _RoadParent ;
-					VisibleEvent.Get(mSlashed).Event_BecameInvisible += delegate {
-						if (mSlashed && _Drill  )
+					GameObject mSplashed = Instantiate(_Splashed) as GameObject ;
+					mSplashed.transform.position = m_SplashedPos ;
+					mSplashed.transform.parent = _RoadParent ;
+					VisibleEvent.Get(mSplashed).Event_BecameInvisible += delegate {
+						if (mSplashed && _Drill  )
 						{
-							if (mSlashed.transform.position.y < _Drill.transform.position.y )
+							if (mSplashed.transform.position.y < _Drill.transform.position.y )
 							{
-								Destroy(mSlashed) ;
+								Destroy(mSplashed) ;
 							}
 							
 						}
@@ -702,19 +702,19 @@ public class BoreholeControl : MonoBehaviour
 						
 					// Splash scale follows the dive: half of (distance below the splash + 1), held
 					// between 0.4 and 1; e.g. 0.6 below gives 0.8.
-					float mY = m_SlashedPos.y - _Drill.transform.position.y  + 1;
+					float mY = m_SplashedPos.y - _Drill.transform.position.y  + 1;
 
-					GameObject mSlashed = Instantiate(_Splashed) as GameObject ;
-					mSlashed.transform.position = m_SlashedPos ;
-					mSlashed.transform.parent = _RoadParent ;
+					GameObject mSplashed = Instantiate(_Splashed) as GameObject ;
+					mSplashed.transform.position = m_SplashedPos ;
+					mSplashed.transform.parent = _RoadParent ;
 					mY = Mathf.Clamp(mY *0.5f , 0.4f , 1 ) ;
-					mSlashed.transform.localScale = new Vector3(mY , mY , 1) ;
-					VisibleEvent.Get(mSlashed).Event_BecameInvisible += delegate {
-						if (mSlashed && _Drill  )
+					mSplashed.transform.localScale = new Vector3(mY , mY , 1) ;
+					VisibleEvent.Get(mSplashed).Event_BecameInvisible += delegate {
+						if (mSplashed && _Drill  )
 						{
-							if (mSlashed.transform.position.y < _Drill.transform.position.y )
+							if (mSplashed.transform.position.y < _Drill.transform.position.y )
 							{
-								Destroy(mSlashed) ;
+								Destroy(mSplashed) ;
 							}
 							
 						}

@@ -57,17 +57,17 @@ public class BulldozerController : MonoBehaviour
                     case PlayerState.Happy:
                         // Range(0, 3) yields 0, 1 or 2; cases 0 and 2 are identical, so the "aha"
                         // reaction is picked twice as often as "aou".
-                        int num = UnityEngine.Random.Range(0, 3);
-                        if(num == 0)
+                        int happyIndex = UnityEngine.Random.Range(0, 3);
+                        if(happyIndex == 0)
                         {
                             _PlayerAni.Play("Player_Happy02");
                             App.MgrAudio.RandomPlay(new string[] { "m_aha_1", "m_aha_2", "m_aha_3", "m_aha_4" },false);
-                        }else if (num == 1)
+                        }else if (happyIndex == 1)
                         {
                             _PlayerAni.Play("Player_aou");
                             App.MgrAudio.RandomPlay(new string[] { "aou_1", "aou_2", "aou_3" },false);
                         }
-                        else if(num == 2)
+                        else if(happyIndex == 2)
                         {
                             _PlayerAni.Play("Player_Happy02");
                             App.MgrAudio.RandomPlay(new string[] { "m_aha_1", "m_aha_2", "m_aha_3", "m_aha_4" }, false);
@@ -106,7 +106,7 @@ public class BulldozerController : MonoBehaviour
 
     private GameObject       m_CurrentProp;
     private GameObject       m_LastProp;
-    private Transform        m_Tranform;
+    private Transform        m_Transform;
 
     public  Vector2          _CenterOfmass = Vector2.zero;
 
@@ -120,10 +120,10 @@ public class BulldozerController : MonoBehaviour
 
     void Awake()
     {
-        m_Tranform = transform;
+        m_Transform = transform;
         // The rigidbody's centre of mass is overridden from the inspector value before any physics
         // step runs.
-        m_Tranform.rigidbody2D.centerOfMass = _CenterOfmass;
+        m_Transform.rigidbody2D.centerOfMass = _CenterOfmass;
         _PlayerAni = _Player.GetComponent<Animator>();
         // Sets Idle right after _PlayerAni is assigned; the setter needs the animator, so this
         // must stay after the GetComponent call.
@@ -148,28 +148,28 @@ public class BulldozerController : MonoBehaviour
         App.MgrTool.RandomMethod(gameObject, () =>{
             if (_PlayerState == PlayerState.Idle && _ControlState == ControllerState.PlayerControl)
             {
-                int num = UnityEngine.Random.Range(0, 5);
-                if (num == 0)
+                int idleIndex = UnityEngine.Random.Range(0, 5);
+                if (idleIndex == 0)
                 {
                     _PlayerAni.Play("Player_Sneezing");
                     App.MgrAudio.RandomPlay(new string[] { "aqie_3", "aqie_5", "aqie_6", "aqie_7", "aqie_8" },false);
                 }
-                else if (num == 1)
+                else if (idleIndex == 1)
                 {
                     _PlayerAni.Play("Player_Yawning");
                     App.MgrAudio.RandomPlay(new string[] { "haqian_1", "haqian_2", "haqian_3" },false);
                 }
-                else if (num == 2)
+                else if (idleIndex == 2)
                 {
                     _PlayerAni.Play("Player_BlinkEye");
                     App.MgrAudio.RandomPlay(new string[] { "en_2", "en_3" },false);
                 }
-                else if (num == 3)
+                else if (idleIndex == 3)
                 {
                     _PlayerAni.Play("Player_Happy02");
                     App.MgrAudio.RandomPlay(new string[] { "m_aha_1", "m_aha_2", "m_aha_3", "m_aha_4" },false);
                 }
-                else if (num == 4)
+                else if (idleIndex == 4)
                 {
                     _PlayerAni.Play("Player_aou");
                     App.MgrAudio.RandomPlay(new string[] { "a01", "a02", "a03" },false);
@@ -248,14 +248,14 @@ public class BulldozerController : MonoBehaviour
             {
                 return;
             }
-            Vector3 position = e.Position;
+            Vector3 screenPos = e.Position;
             // Uses the camera's distance as the depth so ScreenToWorldPoint lands on the z = 0
             // plane the bulldozer moves in.
-            position.z -= Camera.main.transform.position.z;
-            Vector3 position2 = Camera.main.ScreenToWorldPoint(position);
+            screenPos.z -= Camera.main.transform.position.z;
+            Vector3 worldPos = Camera.main.ScreenToWorldPoint(screenPos);
             // Touching right of the bulldozer drives right, otherwise left; the two flags are
             // always set as a pair.
-            if (position2.x > m_Tranform.position.x)
+            if (worldPos.x > m_Transform.position.x)
             {
                 _Right = true;
                 _Left = false;
@@ -324,7 +324,7 @@ public class BulldozerController : MonoBehaviour
                 {
                     // Movement is a direct transform translate at _Speed units per second rather
                     // than a physics force.
-                    m_Tranform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
+                    m_Transform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
                     for (int i = 0; i < _BulldozerWheels.Length; i++)
                     {
                         // Wheels turn _Speed * 1.5 degrees per physics step; with _Speed 4 that is
@@ -334,7 +334,7 @@ public class BulldozerController : MonoBehaviour
                 }
                 else if (_Right && _ControlState == ControllerState.PlayerControl)
                 {
-                    m_Tranform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
+                    m_Transform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
                     for (int i = 0; i < _BulldozerWheels.Length; i++)
                     {
                         _BulldozerWheels[i].transform.Rotate(new Vector3(0, 0, -_Speed * 1.5f));

@@ -8,7 +8,7 @@ public class BuoyEvent : MonoBehaviour
 {
 
 	private Transform m_Transform;
-	private int n;
+	private int m_Phase;
 	private float m_Time = 1;
 
 	// Use this for initialization
@@ -28,11 +28,11 @@ public class BuoyEvent : MonoBehaviour
 			return;
 		}
 
-		// n alternates 1, 0, 1, ..., so the first move goes down and the next goes up, back to the
-		// same height.
-		n++;
-		n %= 2;
-		if(n == 0)
+		// m_Phase alternates 1, 0, 1, ..., so the first move goes down and the next goes up, back to
+		// the same height.
+		m_Phase++;
+		m_Phase %= 2;
+		if(m_Phase == 0)
 		{
 			Vector3 target = new Vector3(m_Transform.position.x,
 			                             m_Transform.position.y + 0.2f,
@@ -45,7 +45,7 @@ public class BuoyEvent : MonoBehaviour
 
 			iTween.MoveTo(m_Transform.gameObject , hashtable );
 		}
-		else if( n == 1)
+		else if( m_Phase == 1)
 		{
 			Vector3 target = new Vector3(m_Transform.position.x,
 			                             m_Transform.position.y - 0.2f,

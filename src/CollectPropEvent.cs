@@ -76,12 +76,12 @@ public class CollectPropEvent : MonoBehaviour
 	private GameObject m_CurrentProp;
 	private GameObject m_LastProp;
 
-	private Vector3 m_OrignPos = Vector3.zero;
+	private Vector3 m_OriginPos = Vector3.zero;
 	private PropPutUp m_PropPutUp;
 
 	private float m_Speed = 5;
 	private float m_Time = 1;
-	private int n;
+	private int m_Phase;
 	private int m_Dir = 1;
 	private bool m_BackPos;
 	private bool m_isSelect;
@@ -102,7 +102,7 @@ public class CollectPropEvent : MonoBehaviour
 		m_KuytState = KuytState.Idle;
 		_KuytState = KuytState.Idle;
 
-		m_OrignPos = this.transform.position;
+		m_OriginPos = this.transform.position;
 
 		FloatingAni(true);
 
@@ -121,19 +121,19 @@ public class CollectPropEvent : MonoBehaviour
 			   && _KuytDragonAni.renderer.isVisible)
 			{
 				// Gives 0, 1 or 2; each value picks one idle animation.
-				int _Rondom = UnityEngine.Random.Range(0,3);
+				int idleIndex = UnityEngine.Random.Range(0,3);
 
-				if(_Rondom == 0)
+				if(idleIndex == 0)
 				{
 					_KuytDragonAni.Play("KuytDragon_Yawning");
 					App.MgrAudio.Play("haqian_3",false,1,1);
 				}
-				else if(_Rondom == 1)
+				else if(idleIndex == 1)
 				{
 					_KuytDragonAni.Play("KuytDragon_Sleep");
 					App.MgrAudio.Play("haqian_1",false,1,1);
 				}
-				else if(_Rondom == 2)
+				else if(idleIndex == 2)
 				{
 					_KuytDragonAni.Play("KuytDragon_BinkEye");
 				}
@@ -220,8 +220,7 @@ public class CollectPropEvent : MonoBehaviour
 		{
 			m_LastProp = m_CurrentProp;
 			m_CurrentProp = go;
-			SpriteRenderer tempSprite = m_LastProp.GetComponent<SpriteRenderer>();
-			tempSprite.sortingOrder = 99;
+			m_LastProp.GetComponent<SpriteRenderer>().sortingOrder = 99;
 			m_CurrentProp.rigidbody2D.isKinematic = true;
 			m_LastProp.rigidbody2D.isKinematic = true;
 
@@ -312,8 +311,8 @@ public class CollectPropEvent : MonoBehaviour
 		else
 		{
 			CancelInvoke("FloatingEvent");
-			// With n reset to 0, the next bob after a restart moves down first.
-			n = 0;
+			// With m_Phase reset to 0, the next bob after a restart moves down first.
+			m_Phase = 0;
 		}
 	}
 
@@ -328,7 +327,7 @@ public class CollectPropEvent : MonoBehaviour
 		{
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("time",0.5f);
-			hashtable.Add("position",m_OrignPos);
+			hashtable.Add("position",m_OriginPos);
 			hashtable.Add("easetype", "linear");
 			
 			iTween.MoveTo(m_Transform.gameObject , hashtable );
@@ -337,9 +336,9 @@ public class CollectPropEvent : MonoBehaviour
 		}
 		else
 		{
-			n++;
-			n %= 2;
-			if(n == 0)
+			m_Phase++;
+			m_Phase %= 2;
+			if(m_Phase == 0)
 			{
 				Vector3 target = new Vector3(m_Transform.position.x,
 				                             m_Transform.position.y + 0.2f,
@@ -352,7 +351,7 @@ public class CollectPropEvent : MonoBehaviour
 				
 				iTween.MoveTo(m_Transform.gameObject , hashtable );
 			}
-			else if( n == 1)
+			else if( m_Phase == 1)
 			{
 				Vector3 target = new Vector3(m_Transform.position.x,
 				                             m_Transform.position.y - 0.2f,

@@ -87,13 +87,13 @@ public class CrabEvent : MonoBehaviour
 			if(_CrabState == CrabState.StandIdle 
 			   && _Crab.renderer.isVisible)
 			{
-				int _Rondom = UnityEngine.Random.Range(0,2);
+				int idleIndex = UnityEngine.Random.Range(0,2);
 
-				if(_Rondom == 0)
+				if(idleIndex == 0)
 				{
 					m_CrabAni.Play("Crab_StandIdle01");
 				}
-				else if(_Rondom == 1)
+				else if(idleIndex == 1)
 				{
 					m_CrabAni.Play("Crab_StandIdle02");
 				}
@@ -207,9 +207,9 @@ public class CrabEvent : MonoBehaviour
 	void InitTargetPoint()
 	{
 		// The int range excludes 8, so targets are x 2 to 7.
-		int rondom = UnityEngine.Random.Range(2,8);
+		int targetX = UnityEngine.Random.Range(2,8);
 		
-		if(rondom>_Crab.transform.localPosition.x)
+		if(targetX>_Crab.transform.localPosition.x)
 		{
 			m_Left = false;
 			m_Right = true;
@@ -220,7 +220,7 @@ public class CrabEvent : MonoBehaviour
 			m_Right = false;
 		}
 
-		m_Target = new Vector3 (rondom,0.5f,0);
+		m_Target = new Vector3 (targetX,0.5f,0);
 		m_StartMove = true;
 	}
 }

@@ -28,7 +28,7 @@ public class Crusher_Stone : MonoBehaviour
     private bool            m_Drop;
     private int             m_StoneNum;
     private int             m_GravelsNum;
-    private int             m_GravelTatolNum;
+    private int             m_GravelTotalNum;
     private int             m_DropIndex;
     private int             m_Num;
     private bool            m_Dripping;
@@ -67,7 +67,7 @@ public class Crusher_Stone : MonoBehaviour
                         _TruckEvent.Rest();
                         for (int i = 0; i < _DropPos.Length; i++)
                         {
-                            DestoryStone(_DropPos[i]);
+                            DestroyStone(_DropPos[i]);
                         }
                     }
                 }               
@@ -85,7 +85,7 @@ public class Crusher_Stone : MonoBehaviour
                         _HarvestersEvent.Rest();
                         for (int i = 0; i < _DropPos.Length; i++)
                         {
-                            DestoryStone(_DropPos[i]);
+                            DestroyStone(_DropPos[i]);
                         }
                     }
                 }
@@ -117,12 +117,12 @@ public class Crusher_Stone : MonoBehaviour
                 {
                     // Each stone yields 5 gravels in mode One and 10 in mode Three; for example 3
                     // stones in mode One allow 15 gravels in total.
-                    m_GravelTatolNum = m_StoneNum * 5;
+                    m_GravelTotalNum = m_StoneNum * 5;
                 }else if(_CrusherMode == CrusherMode.Three)
                 {
-                    m_GravelTatolNum = m_StoneNum * 10;
+                    m_GravelTotalNum = m_StoneNum * 10;
                 }
-                if (m_GravelsNum < m_GravelTatolNum)
+                if (m_GravelsNum < m_GravelTotalNum)
                 {
                     if (m_Drop)
                     {
@@ -174,7 +174,7 @@ public class Crusher_Stone : MonoBehaviour
         }
     }
 
-    private void DestoryStone(Transform parent)
+    private void DestroyStone(Transform parent)
     {
         // Destroy takes effect at the end of the frame, so child indices stay valid while this
         // loop runs.

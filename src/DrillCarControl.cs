@@ -110,7 +110,7 @@ public class DrillCarControl : MonoBehaviour
 						go.transform.rotation = _RoadBitTr.rotation;
 						go.transform.parent = _RoadParent;
 						go.transform.localScale = new Vector3 (-1f, 1f, 1f);
-						StartCoroutine (IE_DestoryRoad (go, MoveDir.Left));
+						StartCoroutine (IE_DestroyRoad (go, MoveDir.Left));
 					}
 					break;
 					
@@ -122,7 +122,7 @@ public class DrillCarControl : MonoBehaviour
 						go.transform.rotation = _RoadBitTr.rotation;
 						go.transform.parent = _RoadParent;
 						go.transform.localScale = new Vector3 (1f, 1f, 1f);
-						StartCoroutine (IE_DestoryRoad (go, MoveDir.Right));
+						StartCoroutine (IE_DestroyRoad (go, MoveDir.Right));
 					}
 					break;
 				}
@@ -261,7 +261,7 @@ public class DrillCarControl : MonoBehaviour
 		{
 			if (_CarState == DrillCarState.Driving && _NewRoad && _ControlState == ControlState.Player)
 			{
-				InstanceNewLoad();
+				InstanceNewRoad();
 			}
 		}, 0.25f, 0.25f);
 
@@ -574,7 +574,7 @@ public class DrillCarControl : MonoBehaviour
 		}
 	}
 
-	public void InstanceNewLoad()
+	public void InstanceNewRoad()
 	{
 		GameObject go = Instantiate (_Road) as GameObject; 
 		go.transform.position = transform.position;
@@ -582,14 +582,14 @@ public class DrillCarControl : MonoBehaviour
 		go.transform.parent = _RoadParent;
 		// Tunnel pieces are scaled by 1.1 so that consecutive pieces overlap.
 		go.transform.localScale = new Vector3 (1.1f, 1.1f, 1.1f);
-		StartCoroutine (IE_DestoryRoad (go, _MoveDir));
+		StartCoroutine (IE_DestroyRoad (go, _MoveDir));
 	}
 
 	/// <summary>
 	/// After 2.5 seconds a tunnel piece is replaced by a collapse effect that lasts 0.5 seconds.
 	/// The collapse is mirrored for Left, and a None direction keeps the prefab's own scale.
 	/// </summary>
-	IEnumerator IE_DestoryRoad(GameObject go, MoveDir dir)
+	IEnumerator IE_DestroyRoad(GameObject go, MoveDir dir)
 	{
 		yield return new WaitForSeconds (2.5f);
 

@@ -43,7 +43,7 @@ public class DropEvent : MonoBehaviour
 			_DrillCarControl._NewRoad = false;
 			// A new road is instanced before the local road is hidden, so the car is never left
 			// without ground.
-			_DrillCarControl.InstanceNewLoad();
+			_DrillCarControl.InstanceNewRoad();
 			_DrillCarControl._LocalRoad.SetActive(false);
 			_DrillCarControl._LocalRoadBit.SetActive(false);
 			_DrillCarControl._Speed = 6;

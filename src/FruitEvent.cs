@@ -104,12 +104,12 @@ public class FruitEvent : MonoBehaviour {
 
 	private void AudioEvent(){
 		// Range(0, 3) returns 0, 1 or 2, so each of the three drag sounds is equally likely.
-		int num = UnityEngine.Random.Range (0, 3);
-		if (num == 0) {
+		int soundIndex = UnityEngine.Random.Range (0, 3);
+		if (soundIndex == 0) {
 			App.MgrAudio.Play ("drag_fruit_3",false,1f,1f);
-		} else if (num == 1) {
+		} else if (soundIndex == 1) {
 		    App.MgrAudio.Play ("drag_fruit_2",false,1f,1f);
-		} else if (num == 2) {
+		} else if (soundIndex == 2) {
 			App.MgrAudio.Play ("drag_fruit_1",false,1f,1f);
 		}
 

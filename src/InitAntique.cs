@@ -28,7 +28,7 @@ public class InitAntique : MonoBehaviour
 	/// </summary>
 	public float _G = -100f;
 
-	private Transform m_Tranform;
+	private Transform m_Transform;
 	private Animator m_StarAni;
 	private GameObject m_Antique;
 	private Transform m_Target;
@@ -40,7 +40,7 @@ public class InitAntique : MonoBehaviour
 	private float m_dTime;
 	private float m_Dis;
 	private bool m_Move;
-	private bool m_LinerMove;
+	private bool m_LinearMove;
 	
 	private Vector3 m_StartSpeed = Vector3.zero;
 	private Vector3 m_Gravity = Vector3.zero;
@@ -67,7 +67,7 @@ public class InitAntique : MonoBehaviour
 		{
 			// Positive when the drill is above this spot. A new antique is only spawned for an
 			// empty slot the drill has not yet passed below.
-			float dis = _BoreholeControl._Drill.transform.position.y - m_Tranform.position.y;
+			float dis = _BoreholeControl._Drill.transform.position.y - m_Transform.position.y;
 
 			if (_State == AntiqueState.Empty)
 			{
@@ -104,7 +104,7 @@ public class InitAntique : MonoBehaviour
 				_State = AntiqueState.Empty;
 
 				m_Target = _BoreholeControl._Prop.transform;
-				m_LinerMove = true;
+				m_LinearMove = true;
 			}
 		};
 	}
@@ -114,7 +114,7 @@ public class InitAntique : MonoBehaviour
 		m_StarAni = GetComponent <Animator>();
 		m_StarSp = GetComponent <SpriteRenderer>();
 		m_Trigger = GetComponent <Collider2D>();
-		m_Tranform = transform;
+		m_Transform = transform;
 
 		m_StarSp.enabled = true;
 		m_StarAni.enabled = true;
@@ -138,7 +138,7 @@ public class InitAntique : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		if (m_LinerMove)
+		if (m_LinearMove)
 		{
 			// First phase: the antique rises straight up at m_FlySpeed until it is within 5 units
 			// below the target.
@@ -157,7 +157,7 @@ public class InitAntique : MonoBehaviour
 				m_Gravity = Vector3.zero;
 				m_dTime = 0f;
 				m_Move = true;
-				m_LinerMove = false;
+				m_LinearMove = false;
 			}
 		}
 

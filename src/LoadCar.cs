@@ -137,7 +137,7 @@ public class LoadCar : MonoBehaviour
     #endregion
     #region
     private PropPutUp m_PropPutUp;
-    private Transform m_Tranform;
+    private Transform m_Transform;
     private SpriteRenderer m_Arm03UpSp;
     private SpriteRenderer m_Point04Sp;
     private SpriteRenderer m_Arm04UpSp;
@@ -234,7 +234,7 @@ public class LoadCar : MonoBehaviour
                 App.MgrAudio.Play("engine_loop_high", true).volume = m_Volume;
             }
         });
-        m_Tranform = transform;
+        m_Transform = transform;
         // The backing field is set first so that the setter below sees no change and does not play
         // the idle animation again.
         m_PlayerState = PlayerState.Idle;
@@ -280,12 +280,12 @@ public class LoadCar : MonoBehaviour
             {
                 // The screen point's z is set to the camera's distance so ScreenToWorldPoint lands
                 // on the plane the truck sits on.
-                Vector3 worldPos = (Vector3)e.Position;
-                worldPos.z -= Camera.main.transform.position.z;
-                Vector3 tagPos = Camera.main.ScreenToWorldPoint(worldPos);
+                Vector3 screenPos = e.Position;
+                screenPos.z -= Camera.main.transform.position.z;
+                Vector3 tapPos = Camera.main.ScreenToWorldPoint(screenPos);
                 // The truck drives toward the side of the tap: right of the truck drives right,
                 // otherwise left.
-                if (tagPos.x > m_Tranform.position.x)
+                if (tapPos.x > m_Transform.position.x)
                 {
                     _Left = false;
                     _Right = true;
@@ -387,7 +387,7 @@ public class LoadCar : MonoBehaviour
                     _CaterpillarAni.Play("Caterpillar_Loop");
                     if (_Left)
                     {
-                        m_Tranform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
+                        m_Transform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
                         for (int i = 0; i < _Wheels.Length; i++)
                         {
                             // Wheels turn a fixed 10 degrees per physics step, not scaled by
@@ -397,7 +397,7 @@ public class LoadCar : MonoBehaviour
                     }
                     if (_Right)
                     {
-                        m_Tranform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
+                        m_Transform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
                         for (int i = 0; i < _Wheels.Length; i++)
                         {
                             _Wheels[i].transform.Rotate(new Vector3(0, 0, -10));
@@ -428,9 +428,9 @@ public class LoadCar : MonoBehaviour
                     _CaterpillarAni.Play("Caterpillar_Loop");
                     // The truck stops m_DueDis (6) units to the right of the target so the arm can
                     // reach over it; for a target at x = 2 it stops at x = 8.
-                    if (m_Tranform.position.x > _Target.x - m_DueDis)
+                    if (m_Transform.position.x > _Target.x - m_DueDis)
                     {
-                        m_Tranform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
+                        m_Transform.Translate(Vector3.left * Time.fixedDeltaTime * _Speed);
                         for (int i = 0; i < _Wheels.Length; i++)
                         {
                             _Wheels[i].transform.Rotate(new Vector3(0, 0, 10));
@@ -438,7 +438,7 @@ public class LoadCar : MonoBehaviour
                     }
                     else
                     {
-                        m_Tranform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
+                        m_Transform.Translate(Vector3.right * Time.fixedDeltaTime * _Speed);
                         for (int i = 0; i < _Wheels.Length; i++)
                         {
                             _Wheels[i].transform.Rotate(new Vector3(0, 0, -10));
@@ -446,14 +446,14 @@ public class LoadCar : MonoBehaviour
                     }
                     // Signed gap to the stop point; when it is within 0.2 the truck stops and the
                     // arm starts loading.
-                    float tagDis = m_Tranform.position.x - _Target.x + m_DueDis;
-                    if (Mathf.Abs(tagDis) < 0.2f)
+                    float stopDis = m_Transform.position.x - _Target.x + m_DueDis;
+                    if (Mathf.Abs(stopDis) < 0.2f)
                     {
                         _CarState = CarState.Stop;
                         _PlayerState = PlayerState.Idle;
                         // The body turns kinematic so the swinging arm cannot push the truck while
                         // loading.
-                        m_Tranform.rigidbody2D.isKinematic = true;
+                        m_Transform.rigidbody2D.isKinematic = true;
                         // The Stop assignment above is replaced at once; only Loading takes
                         // effect.
                         _CarState = CarState.Loading;
@@ -531,7 +531,7 @@ public class LoadCar : MonoBehaviour
         m_BackOriginPos = false;
         _Control = Control.PlayerControl;
         _Top.rigidbody2D.gravityScale = 0.1f;
-        m_Tranform.rigidbody2D.isKinematic = false;
+        m_Transform.rigidbody2D.isKinematic = false;
         // Grabing means the truck is carrying something; Null means the magnet is empty.
         if (_Things != null)
         {

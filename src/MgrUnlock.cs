@@ -119,7 +119,7 @@ public class MgrUnlock : MonoBehaviour
         OnLevelWasLoaded(0);
     }
 
-    public bool CheckUnlock(Action unlockHandle, Action cancleHandle)
+    public bool CheckUnlock(Action unlockHandle, Action cancelHandle)
     {
         if (m_Unlock == true)
             return true;
@@ -136,7 +136,7 @@ public class MgrUnlock : MonoBehaviour
                     //如果本来就是付费挑战界面
                     if (unlockHandle != null && FindObjectOfType<UnlockView>())
                         unlockHandle();
-                }, UnlockView.CloseMode.CloseView, cancleHandle);
+                }, UnlockView.CloseMode.CloseView, cancelHandle);
                 return false;
 
             case ExportType.GooglePaid:

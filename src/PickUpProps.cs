@@ -19,7 +19,7 @@ public class PickUpProps : MonoBehaviour
 	[HideInInspector]
 	public PropState		m_PropState;
 	
-	private Transform		m_Tranform;
+	private Transform		m_Transform;
 	
 	private SpriteRenderer	m_PropSp;
 	private Collider2D		m_PropCo;
@@ -39,7 +39,7 @@ public class PickUpProps : MonoBehaviour
 
 	private void Start()
 	{
-		m_Tranform 	= transform;
+		m_Transform 	= transform;
 		m_PropCo	= GetComponent<Collider2D>();
 		m_PropSp	= _Prop.GetComponent<SpriteRenderer>();
 		m_BulldozerControl = GameObject.FindGameObjectWithTag("Bulldozer").GetComponent<BulldozerController>();
@@ -59,8 +59,8 @@ public class PickUpProps : MonoBehaviour
 			
 			// Solves for a start velocity that reaches the target after m_MoveTime under _G: vy =
 			// dy/t - G·t/2; e.g. dy 2, t 0.8, G -50 gives 2.5+20 = 22.5.
-			m_StartSpeed = new Vector3((m_Target.transform.position.x - m_Tranform.position.x) / m_MoveTime,
-										(m_Target.transform.position.y - m_Tranform.position.y) / m_MoveTime - 0.5f * _G * m_MoveTime, 0);	
+			m_StartSpeed = new Vector3((m_Target.transform.position.x - m_Transform.position.x) / m_MoveTime,
+										(m_Target.transform.position.y - m_Transform.position.y) / m_MoveTime - 0.5f * _G * m_MoveTime, 0);	
 			m_Gravity 	 = Vector3.zero;
 			m_dTime 	 = 0;	
 				
@@ -75,8 +75,8 @@ public class PickUpProps : MonoBehaviour
 			m_dTime += Time.fixedDeltaTime;
 			m_Gravity.y = _G * m_dTime ;
 			
-			m_Tranform.Translate(m_StartSpeed * Time.fixedDeltaTime, Space.World);
-			m_Tranform.Translate(m_Gravity * Time.fixedDeltaTime, Space.World);
+			m_Transform.Translate(m_StartSpeed * Time.fixedDeltaTime, Space.World);
+			m_Transform.Translate(m_Gravity * Time.fixedDeltaTime, Space.World);
 				
 			// The arc is cut at 80% of its time and homing takes over, so moving targets are still
 			// reached.
@@ -92,17 +92,17 @@ public class PickUpProps : MonoBehaviour
 			
 		if(m_Move)
 		{
-			Vector3 dir 	= m_Target.transform.position - m_Tranform.position;
+			Vector3 dir 	= m_Target.transform.position - m_Transform.position;
 			// Step proportional to the remaining distance eases in without overshoot, since 20 ×
 			// 0.02 = 0.4 < 1.
-			m_Tranform.Translate(dir * Time.fixedDeltaTime * m_Speed);
+			m_Transform.Translate(dir * Time.fixedDeltaTime * m_Speed);
 			
-			float tempf = Vector3.Distance(m_Target.transform.position, m_Tranform.position);
+			float tempf = Vector3.Distance(m_Target.transform.position, m_Transform.position);
 				if(Mathf.Abs(tempf) < 0.5f) 
 				{
 					m_Move = false;
-					m_Tranform.position 	= m_Target.transform.position;
-					m_Tranform.parent 	= m_BulldozerControl._Prop.transform;
+					m_Transform.position 	= m_Target.transform.position;
+					m_Transform.parent 	= m_BulldozerControl._Prop.transform;
 					m_BulldozerControl.PutProp(gameObject);
 				}
 		}

@@ -4,7 +4,7 @@ using Spine.Unity;
 public class PlayerRandomAnimation : MonoBehaviour {
 
     private SkeletonAnimation m_SkeletonAni;
-    private int n;
+    private int m_IdleIndex;
 	
 	void Start () 
     {
@@ -22,52 +22,52 @@ public class PlayerRandomAnimation : MonoBehaviour {
 
         App.MgrTool.RandomMethod(gameObject, () =>
         {
-            // Random.Range's int maximum is exclusive, so n is 0 to 6, one of seven equally likely
-            // idles.
-            n = Random.Range(0, 7);
+            // Random.Range's int maximum is exclusive, so m_IdleIndex is 0 to 6, one of seven equally
+            // likely idles.
+            m_IdleIndex = Random.Range(0, 7);
 
-            if (n == 0)
+            if (m_IdleIndex == 0)
             {
                 m_SkeletonAni.AnimationName = "huanhu2";
                 m_SkeletonAni.loop = false;
 
                 PlayerAudio("m_aha_1", "m_aha_3");
             }
-            else if (n == 1)
+            else if (m_IdleIndex == 1)
             {
                 m_SkeletonAni.AnimationName = "huxikan1";
                 m_SkeletonAni.loop = false;
 
                 PlayerAudio("en_2", "en_3");
             }
-            else if (n == 2)
+            else if (m_IdleIndex == 2)
             {
                 m_SkeletonAni.AnimationName = "huxikan2";
                 m_SkeletonAni.loop = false;
 
                 PlayerAudio("en_2", "en_3");
             }
-            else if (n == 3)
+            else if (m_IdleIndex == 3)
             {
                 // This idle and "zhipai" play without a voice line.
                 m_SkeletonAni.AnimationName = "huxizayan";
                 m_SkeletonAni.loop = false;
             }
-            else if (n == 4)
+            else if (m_IdleIndex == 4)
             {
                 m_SkeletonAni.AnimationName = "sikao";
                 m_SkeletonAni.loop = false;
 
                 PlayerAudio("er_1", "er_2");
             }
-            else if (n == 5)
+            else if (m_IdleIndex == 5)
             {
                 m_SkeletonAni.AnimationName = "xiao";
                 m_SkeletonAni.loop = false;
 
                 PlayerAudio("m_aha_2", "m_aha_3");
             }
-            else if (n == 6)
+            else if (m_IdleIndex == 6)
             {
                 m_SkeletonAni.AnimationName = "zhipai";
                 m_SkeletonAni.loop = false;
@@ -83,13 +83,13 @@ public class PlayerRandomAnimation : MonoBehaviour {
     void PlayerAudio(string audioName1, string audioName2)
     {
         // Gives 0 or 1, so each of the two voice lines has even odds.
-        int n = Random.Range(0, 2);
+        int index = Random.Range(0, 2);
 
-        if (n == 0)
+        if (index == 0)
         {
             App.MgrAudio.Play(audioName1);
         }
-        else if (n == 1)
+        else if (index == 1)
         {
             App.MgrAudio.Play(audioName2);
         }

@@ -18,7 +18,7 @@ public class StoneEvent : MonoBehaviour
 	private Quaternion[]	m_RestRot;
 	private SpriteRenderer[]m_StoneSp;
 	private int				m_ColliderLayer;
-	private int 			m_DefultSpriteLayer;
+	private int 			m_DefaultSortingOrder;
 	private int				m_StoneNum;
 	private bool			m_isEnter;
 
@@ -48,7 +48,7 @@ public class StoneEvent : MonoBehaviour
 			m_RestRot[i] = _Stones[i].transform.localRotation;	
 		}
 			
-		m_DefultSpriteLayer = m_StoneSp[0].sortingOrder;
+		m_DefaultSortingOrder = m_StoneSp[0].sortingOrder;
 		
 		Collider2DEvent.Get(gameObject).Event_TriggerEnter2D += delegate(GameObject go, Collider2D other)
 		{
@@ -119,7 +119,7 @@ public class StoneEvent : MonoBehaviour
 			_Stones[i].rigidbody2D.gravityScale = 1;
 			
 			_Stones[i].layer = m_ColliderLayer;
-			m_StoneSp[i].sortingOrder = m_DefultSpriteLayer;
+			m_StoneSp[i].sortingOrder = m_DefaultSortingOrder;
 		}
 	}
 	

@@ -147,9 +147,9 @@ public class Terminal_Truck : MonoBehaviour
 			}
 		};
         
-        Collider2DEvent.Get( _StopTrigger ).Event_TriggerEnter2D += delegate( GameObject arg1, Collider2D arg2 )
+        Collider2DEvent.Get( _StopTrigger ).Event_TriggerEnter2D += delegate( GameObject go, Collider2D other )
         {
-            if( arg2.tag == "Traffic" )
+            if( other.tag == "Traffic" )
             {
 				// Freezing the body and clearing m_Move stops FixedUpdate from adding more wheel
 				// torque.

@@ -244,7 +244,7 @@ public class Water : MonoBehaviour
 		m_IdleForces = new float[m_NodeCount];
 		m_CameraTra = Camera.main.transform;
 		// Old triggers go first so repeated builds do not pile up child objects.
-		DestroyColiders ();
+		DestroyColliders ();
 		float left = -_Size.x * 0.5f;
 		float wide = _Size.x;
 		float top = _Size.y * 0.5f;
@@ -383,7 +383,7 @@ public class Water : MonoBehaviour
 			tris [i * 6 + 5] = i * 2 + 3;
 			//触发器用来检测掉水的代码设置
 			m_Colliders [i] = new GameObject ();
-			// DestroyColiders finds the triggers by this exact name.
+			// DestroyColliders finds the triggers by this exact name.
 			m_Colliders [i].name = "Trigger";
 			m_Colliders [i].AddComponent<BoxCollider2D> ();
 			m_Colliders [i].transform.parent = transform;
@@ -407,7 +407,7 @@ public class Water : MonoBehaviour
 		// Fewer than 10 nodes per idle wave skips pre-simulation, the same guard IdleWave uses.
 		if (_IdleWaveNum * 10 > m_NodeCount) {
 			if (_Type == Type.Animation) {
-				DestroyColiders ();
+				DestroyColliders ();
 			}
 			return;
 		}
@@ -418,12 +418,12 @@ public class Water : MonoBehaviour
 			UpdateWater ();
 		}
 		if (_Type == Type.Animation) {//动画类型删除触发器
-			DestroyColiders ();
+			DestroyColliders ();
 		}
 		#endregion
 	}
 
-	void DestroyColiders ()
+	void DestroyColliders ()
 	{
 		int child = 0;
 		while (transform.childCount > child) {

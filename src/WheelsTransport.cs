@@ -19,16 +19,16 @@ public class WheelsTransport : MonoBehaviour
 	
 	void Start()
     {
-	    Collider2DEvent.Get( _Trigger ).Event_TriggerEnter2D += delegate( GameObject arg1, Collider2D arg2 )
+	    Collider2DEvent.Get( _Trigger ).Event_TriggerEnter2D += delegate( GameObject go, Collider2D other )
         {
-			if( arg2.CompareTag( "Stone" ) && m_isSelect )
+			if( other.CompareTag( "Stone" ) && m_isSelect )
             {
 				if( _LoadCar._PropDrop )
                 {
 					_LoadCar._PropDrop = false;
 					_LoadCar._ThingsLayer = -90;
 					
-					m_CurrentProp = arg2.gameObject;
+					m_CurrentProp = other.gameObject;
 					m_CurrentProp.GetComponent<SpriteRenderer>().sortingOrder = -90;
 					// 关闭触发器，避免转动中碰到还会掉到木板上.
 					m_PropCo = m_CurrentProp.GetComponent<Collider2D>();
