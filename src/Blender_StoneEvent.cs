@@ -147,8 +147,7 @@ public class Blender_StoneEvent : MonoBehaviour
         App.MgrAudio.Stop("rocks_blender_2");
 
         // Raises the rod back to where it rested, 0.8 above where it was lowered.
-        Vector3 v3 = m_RodPos;
-        TweenPosition.Begin(_Rod, 0.5f, v3);
+        TweenPosition.Begin(_Rod, 0.5f, m_RodPos);
         yield return new WaitForSeconds(2.0f);
 
         if (m_StoneNum >= 6)

@@ -396,10 +396,10 @@ public class BulldozerController : MonoBehaviour
         m_CurrentProp = current;
         //播放定点音效
         App.MgrAudio.MultPlay("gem_incar", 1f, 1f);
-        Vector3 oldPos = new Vector3(m_CurrentProp.transform.localPosition.x,
-                                    m_CurrentProp.transform.localPosition.y - 1,
-                                    0);
-        TweenPosition.Begin(m_CurrentProp, 0.5f, oldPos);
+        Vector3 currentPos = new Vector3(m_CurrentProp.transform.localPosition.x,
+                                        m_CurrentProp.transform.localPosition.y - 1,
+                                        0);
+        TweenPosition.Begin(m_CurrentProp, 0.5f, currentPos);
         if (m_LastProp)
         {
             Vector3 lastPos = new Vector3(m_LastProp.transform.localPosition.x,

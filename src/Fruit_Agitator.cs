@@ -47,7 +47,7 @@ public class Fruit_Agitator : MonoBehaviour
 	private WaterJamState	m_State;
 	private GameObject[]	m_Fruits;
 	private GameObject		m_Bulldozer;
-	private int				m_FruitIndex;
+	private int				m_MixedNum;
 	private int				m_TakeNum;
 	private float			m_dTime;
 	
@@ -93,7 +93,7 @@ public class Fruit_Agitator : MonoBehaviour
 					
 					if(x > 0)
 					{
-						m_FruitIndex 			= 0;
+						m_MixedNum 			= 0;
 						m_TakeNum 				= 0;
 						_TruckEvent._CanRest = false;
 						
@@ -115,7 +115,7 @@ public class Fruit_Agitator : MonoBehaviour
 					
 					if(x > 0)
 					{
-						m_FruitIndex = 0;
+						m_MixedNum = 0;
 						m_TakeNum = 0;
 						_HarvesterEvent._CanRest = false;
 						
@@ -160,9 +160,9 @@ public class Fruit_Agitator : MonoBehaviour
 		// fruit 1 s later leaves 1.1 and skips IE_End.
 		m_Due = Time.time - m_dTime;
 		// Counted as mixed only after the fruit vanishes.
-		m_FruitIndex ++;
+		m_MixedNum ++;
 		
-		if(m_FruitIndex >= _FruitNum)
+		if(m_MixedNum >= _FruitNum)
 		{
 			BulldozerController BC	= (BulldozerController)FindObjectOfType(typeof(BulldozerController));
 			BC._Speed				= 4;
@@ -263,7 +263,7 @@ public class Fruit_Agitator : MonoBehaviour
 				
 				yield return new WaitForSeconds(1f);
 				
-				if(m_FruitIndex >= _FruitNum)
+				if(m_MixedNum >= _FruitNum)
 				{
 					_TruckEvent._StartMove = true;
 					App.MgrAudio.Play("truck_engine_start", false, 1, 1);
@@ -287,7 +287,7 @@ public class Fruit_Agitator : MonoBehaviour
 				}
 				
 				yield return new WaitForSeconds(1f);
-				if(m_FruitIndex >= _FruitNum)
+				if(m_MixedNum >= _FruitNum)
 				{
 					_HarvesterEvent._StartMove = true;
 					App.MgrAudio.Play("rail_car", true, 1, 1);

@@ -92,11 +92,11 @@ public class HarvestersEvent : MonoBehaviour
 				// Rock sounds only while parked and waiting, not while driving or after arriving.
 				if(other.transform.CompareTag("Stone") && !_StartMove && !_CanRest)
 				{
-					int n = Random.Range(0, 2);
+					int index = Random.Range(0, 2);
 					
-					if(n == 0)
+					if(index == 0)
 						App.MgrAudio.Play("rocks_down_1", false, 1, 1);
-					else if(n == 1)
+					else if(index == 1)
 						App.MgrAudio.Play("rocks_down_2", false, 1, 1);
 				}
 			};

@@ -109,11 +109,11 @@ public class NumLockView : MonoBehaviour
         }
     }
 
-    public void TweenPress(GameObject gameObject, float duration = 0.2f, float to = 1.2f)
+    public void TweenPress(GameObject go, float duration = 0.2f, float to = 1.2f)
     {
-        Vector3 startScale = gameObject.transform.localScale;
-        TweenScale.Begin(gameObject, duration, startScale * to);
-        YieldMethod(() => TweenScale.Begin(gameObject, duration, startScale), 0.1f);
+        Vector3 startScale = go.transform.localScale;
+        TweenScale.Begin(go, duration, startScale * to);
+        YieldMethod(() => TweenScale.Begin(go, duration, startScale), 0.1f);
     }
 
 

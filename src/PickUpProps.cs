@@ -97,8 +97,8 @@ public class PickUpProps : MonoBehaviour
 			// 0.02 = 0.4 < 1.
 			m_Transform.Translate(dir * Time.fixedDeltaTime * m_Speed);
 			
-			float tempf = Vector3.Distance(m_Target.transform.position, m_Transform.position);
-				if(Mathf.Abs(tempf) < 0.5f) 
+			float distance = Vector3.Distance(m_Target.transform.position, m_Transform.position);
+				if(Mathf.Abs(distance) < 0.5f) 
 				{
 					m_Move = false;
 					m_Transform.position 	= m_Target.transform.position;

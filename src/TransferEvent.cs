@@ -123,7 +123,7 @@ public class TransferEvent : MonoBehaviour
 	}
 	
 	// 实例化石头函数.
-	private void InitStone( Transform tra )
+	private void InitStone( Transform parent )
     {
 		// 索引超过8，重新计数.
 		if( m_StoneIndex > 8 )
@@ -139,7 +139,7 @@ public class TransferEvent : MonoBehaviour
 			// 石头数量.
 			m_StoneIndex = m_Num % 5;
 			m_StoneDown = Instantiate( _Stones[m_StoneIndex] ) as GameObject;
-			m_StoneDown.transform.parent = tra;
+			m_StoneDown.transform.parent = parent;
 			m_StoneDown.transform.localPosition = new Vector3( 0f, 1f, 0f );
 			m_StoneDown.rigidbody2D.isKinematic = true;
 			
@@ -161,7 +161,7 @@ public class TransferEvent : MonoBehaviour
 			// 石头数量.
 			m_StoneIndex = m_Num % 5;
 			m_StoneDown = Instantiate( _Stones[m_StoneIndex] ) as GameObject;
-			m_StoneDown.transform.parent = tra;
+			m_StoneDown.transform.parent = parent;
 			m_StoneDown.transform.localPosition = new Vector3( 0f, 1f, 0f );
 			m_StoneDown.rigidbody2D.isKinematic = true;
 			

@@ -212,8 +212,8 @@ public class Water : MonoBehaviour
 
 				Vector3 pos = transform.TransformPoint (new Vector3 (_NodeXs [index], _NodeYs [index] - 0.5f, 0));
 				// Horizontal speed tilts the spray: x rotation stays within -165..-15 degrees.
-				float tra = Mathf.Clamp (velocity.x * 45, -75, 75) - 90;
-				Quaternion quaternion = Quaternion.Euler (new Vector3 (tra, 90, -90));
+				float angleX = Mathf.Clamp (velocity.x * 45, -75, 75) - 90;
+				Quaternion quaternion = Quaternion.Euler (new Vector3 (angleX, 90, -90));
 				GameObject splash = (GameObject)Instantiate (_Splash, pos, quaternion);
 				splash.transform.parent = transform;
 
@@ -351,8 +351,8 @@ public class Water : MonoBehaviour
 				float x = wide * i / _EdgeCount - 0.5f * wide;
 				float y = Mathf.Sqrt (Mathf.Pow (_b, 2) - Mathf.Pow (x * _b / _a, 2));
 				_Bottoms [i] = bottom;
-				float _bottom = _Bottoms [i] + y;
-				_Tops [i] = _bottom;
+				float _top = _Bottoms [i] + y;
+				_Tops [i] = _top;
 				_NodeYs [i] = _Tops [i];
 			}
 			_ColliderPoints = new Vector2[m_NodeCount];
